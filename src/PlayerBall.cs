@@ -73,7 +73,7 @@ public class PlayerBall : Ballbase
     /// </summary>
     public bool IsIgnoreBlackHole()
     {
-        if (GetStatusModule().TestStatus(Status.TYPE.ANTI_ABSORPTION))
+        if (GetStatusModule().TestStatus(STATUS_TYPE.ANTI_ABSORPTION))
         {
             return true;
         }
@@ -613,7 +613,7 @@ public class PlayerBall : Ballbase
         }
         // With the AOE_HIT_REF status the push is scaled by its Power and the struck ball becomes
         // BeActive, so it can deal damage through OnTriggerEnterMonster.
-        MBStatus status = GetStatusModule().GetStatus(Status.TYPE.AOE_HIT_REF);
+        MBStatus status = GetStatusModule().GetStatus(STATUS_TYPE.AOE_HIT_REF);
         if (status != null)
         {
             delayVel *= status.Power;
@@ -879,7 +879,7 @@ public class PlayerBall : Ballbase
 
     public void OnTriggerEnterGravity(MyRaycastHit2D hit)
     {
-        MBStatus status = GetStatusModule().GetStatus(Status.TYPE.ANTI_ABSORPTION);
+        MBStatus status = GetStatusModule().GetStatus(STATUS_TYPE.ANTI_ABSORPTION);
         if (IsIgnoreGravity() || status != null)
         {
             if (!TestEffect("effect", "gravitybuff1"))
@@ -1194,7 +1194,7 @@ public class PlayerBall : Ballbase
         }
         else
         {
-            if (Singleton<Rookie>.Instance.DoBattleRookie(RookieType.FIRST_HITPLAYER, hit))
+            if (Singleton<Rookie>.Instance.DoBattleRookie(RookieType.FIRST_HITPLAYER, hit, false))
             {
                 return;
             }
@@ -1317,7 +1317,7 @@ public class PlayerBall : Ballbase
         }
         if (nValue < 0)
         {
-            MBStatus status = GetStatusModule().GetStatus(Status.TYPE.ANTI_OFF_NEG);
+            MBStatus status = GetStatusModule().GetStatus(STATUS_TYPE.ANTI_OFF_NEG);
             if (status != null)
             {
                 return;
@@ -1981,7 +1981,7 @@ public class PlayerBall : Ballbase
         // rotation.
         myArrowTrans.eulerAngles = new Vector3(0, 0, dir.y < 0 ? (180 - rotateZ) : (180 + rotateZ));
 
-        if ((fDistance >= 4) && GetStatusModule().TestStatus(Status.TYPE.AOE_MAX_RAY))
+        if ((fDistance >= 4) && GetStatusModule().TestStatus(STATUS_TYPE.AOE_MAX_RAY))
         {
             Vector2 xDir = (Quaternion.Euler(new Vector3(0, 0, (ushort)myArrowTrans.eulerAngles.z)) * Vector3.right).normalized;
             SimRay(xDir);

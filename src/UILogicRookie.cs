@@ -1,6 +1,3 @@
-using MyDefine;
-using net.sphere.server.node;
-using net.sphere.server.update;
 using UnityEngine;
 
 /// <summary>

@@ -102,7 +102,7 @@ namespace MB
             // off skill does not advance.
             if (GetOwner().IsMonster())
             {
-                MBStatus status = GetOwner().GetStatusModule().GetStatus(MBStatusModule.StatusType.Confused);
+                MBStatus status = GetOwner().GetStatusModule().GetStatus(STATUS_TYPE.Confused);
                 if(status != null && status.IsValid())
                 {
                     return;;

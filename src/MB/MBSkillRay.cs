@@ -90,7 +90,7 @@ namespace MB
             // In multiplayer the angle is not applied here. It is sent to the server and applied
             // when the synced value comes back through SavePreBornInfo.
             int angle = UnityEngine.Random.Range(0, 360);
-            if (MB.MBGame.Instance().IsMultiPlayer())
+            if (MBGame.Instance().IsMultiPlayer())
             {
                 msg.MsgBattle battle = new msg.MsgBattle();
                 battle.CreateSyncMsg((int)ClientCmdType.SYNC_MONSTER_SKILL_PARAM, m_Owner.id, GetIndex());
@@ -109,7 +109,7 @@ namespace MB
             // The skill only waits for sync when it rolls a random angle, is due next turn and the
             // game is multiplayer.
             m_bSynced = true;
-            if (m_skillParam.randomRotate && IsNextturnEmit() && MB.MBGame.Instance().IsMultiPlayer())
+            if (m_skillParam.randomRotate && IsNextturnEmit() && MBGame.Instance().IsMultiPlayer())
             {
                 m_bSynced = false;
             }

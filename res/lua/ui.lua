@@ -1,0 +1,21 @@
+-- Functions the windows' Lua strings call.
+
+-- Loads a window's script on first use; every script of res/lua is loaded at start, so there is
+-- nothing left to load.
+function CheckLoadLua(name)
+end
+
+-- The battle attribute window: a long press on a hero's head shows that ball's attributes, the
+-- release closes them. The window is not rebuilt, so the attributes are printed.
+CUIBattleAttr = {}
+
+function CUIBattleAttr:OnHeadLook(idType)
+    local id = math.floor(idType / 1000)
+    self.idType = idType
+    print(DataMgr.GetData("ball", id, "name") .. "  hp " .. DataMgr.GetData("ball", id, "hp")
+        .. "  attack " .. DataMgr.GetData("ball", id, "attack") .. "  speed " .. DataMgr.GetData("ball", id, "speed"))
+end
+
+function CUIBattleAttr:OnHeadLookClose(idType)
+    self.idType = nil
+end

@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using UniLua;
+
+/// <summary>
+/// The game's one Lua state: the base libraries, the DataMgr library, the C# functions the UI's Lua
+/// strings call, and every script of res/lua, run once at start.
+/// </summary>
+public class LuaSystem
+{
+    static LuaSystem s_Instance;
+    ILuaState m_Lua;
+
+    public static LuaSystem Instance()
+    {
+        if (s_Instance == null)
+        {
+            s_Instance = new LuaSystem();
+        }
+        return s_Instance;
+    }
+
+    LuaSystem()
+    {
+        m_Lua = LuaAPI.NewState();
+        m_Lua.L_OpenLibs();
+        m_Lua.L_RequireF(LuaDataMgrLib.LIB_NAME, LuaDataMgrLib.OpenLib, true);
+        m_Lua.Pop(1);
+
+        // The guide's pointer prefixes a control's Lua with SaveRookie() (save the step) or
+        // appends GuideClick() (go on to the next node).
+        RegisterFunction("SaveRookie", SaveRookie);
+        RegisterFunction("GuideClick", GuideClick);
+
+        string[] files = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "res", "lua"), "*.lua");
+        Array.Sort(files, StringComparer.Ordinal);
+        for (int i = 0; i < files.Length; ++i)
+        {
+            m_Lua.L_DoString(File.ReadAllText(files[i]));
+        }
+    }
+
+    public int CallFunction_II_RetI(string func, int a, int b)
+    {
+        m_Lua.GetGlobal(func);
+        m_Lua.PushInteger(a);
+        m_Lua.PushInteger(b);
+        m_Lua.Call(2, 1);
+        int ret = m_Lua.ToInteger(-1);
+        m_Lua.Pop(1);
+        return ret;
+    }
+
+    /// <summary>
+    /// A Lua error comes out as MoonSharp's ScriptRuntimeException.
+    /// </summary>
+    public void DoString(string lua)
+    {
+        m_Lua.L_DoString(lua);
+    }
+
+    public void RegisterFunction(string name, CSharpFunctionDelegate f)
+    {
+        m_Lua.PushCSharpFunction(f);
+        m_Lua.SetGlobal(name);
+    }
+
+    static int SaveRookie(ILuaState lua)
+    {
+        Rookie.SaveRookie();
+        return 0;
+    }
+
+    static int GuideClick(ILuaState lua)
+    {
+        Rookie.OnClick();
+        return 0;
+    }
+}

@@ -1,0 +1,65 @@
+using UnityEngine;
+using MB;
+
+/// <summary>
+/// Damage of a hit. A ball's attack is its table attack plus the BattleSoldier bonus
+/// (Ballbase.attack); an ATTACK_BUFF status adds Power percent, a WEAK attacker loses Power
+/// percent. A weak-point hit does WEAK_TIMES the body damage. Field hazards take a share of the
+/// team's maximum HP.
+/// </summary>
+public class MBDamageFormula
+{
+    public const float WEAK_TIMES = 2.0f;
+
+    public static int CalcDamage(Ballbase attacker, Ballbase target)
+    {
+        float damage = attacker.attack;
+        MBStatus buff = attacker.GetStatusModule().GetStatus(STATUS_TYPE.ATTACK_BUFF);
+        if (buff != null)
+        {
+            damage += damage * buff.Power / 100.0f;
+        }
+        MBStatus weak = attacker.GetStatusModule().GetStatus(STATUS_TYPE.WEAK);
+        if (weak != null)
+        {
+            damage -= damage * weak.Power / 100.0f;
+        }
+        int nDamage = Mathf.FloorToInt(damage);
+        return nDamage < 1 ? 1 : nDamage;
+    }
+
+    public static int CalcWeakDamage(Ballbase attacker, Ballbase target)
+    {
+        return Mathf.FloorToInt(CalcDamage(attacker, target) * WEAK_TIMES);
+    }
+
+    /// <summary>
+    /// A damage wall takes a twentieth of the team's maximum HP.
+    /// </summary>
+    public static int CalcDamage(DamageWall wall, Ballbase target)
+    {
+        int nDamage = MBGame.Instance().maxHp / 20;
+        return nDamage < 1 ? 1 : nDamage;
+    }
+
+    /// <summary>
+    /// A land mine takes a tenth of the team's maximum HP.
+    /// </summary>
+    public static int CalcDamage(LandMine mine, Ballbase target)
+    {
+        int nDamage = MBGame.Instance().maxHp / 10;
+        return nDamage < 1 ? 1 : nDamage;
+    }
+
+    /// <summary>
+    /// A skill's bullet hits with its owner's attack; IGNORE_ALLBULLET takes none.
+    /// </summary>
+    public static int CalcBulletDamage(Ballbase owner, Ballbase target)
+    {
+        if (target.GetStatusModule().TestStatus(STATUS_TYPE.IGNORE_ALLBULLET))
+        {
+            return 0;
+        }
+        return CalcDamage(owner, target);
+    }
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+
+/// <summary>
+/// The aim preview line: three points and whether it is shown.
+/// </summary>
+public class MBLineRender
+{
+    static MBLineRender s_Instance;
+    Vector3[] m_Pos = new Vector3[3];
+    bool m_bShow;
+
+    public static MBLineRender Instance()
+    {
+        if (s_Instance == null)
+        {
+            s_Instance = new MBLineRender();
+        }
+        return s_Instance;
+    }
+
+    public void SetPos(Vector3 p0, Vector3 p1, Vector3 p2)
+    {
+        m_Pos[0] = p0;
+        m_Pos[1] = p1;
+        m_Pos[2] = p2;
+    }
+
+    public void Show(bool bShow)
+    {
+        m_bShow = bShow;
+    }
+
+    public Vector3 GetPos(int i)
+    {
+        return m_Pos[i];
+    }
+
+    public bool IsShown()
+    {
+        return m_bShow;
+    }
+}

@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+
+namespace msg
+{
+    /// <summary>
+    /// A battle message sent to the room: its sub type, the command of a sync message and its
+    /// parameters in the order they were given.
+    /// </summary>
+    public class MsgBattle
+    {
+        public MSG_BATTLE_SUB_TYPE eSubType;
+        public int nCmd;
+        public List<int> listParam = new List<int>();
+        public float fCharged;
+
+        public void CreateSyncMsg(int cmd, int id, int index)
+        {
+            eSubType = MSG_BATTLE_SUB_TYPE.SYNC;
+            nCmd = cmd;
+            listParam.Add(id);
+            listParam.Add(index);
+        }
+
+        public void AppendParam(int param)
+        {
+            listParam.Add(param);
+        }
+
+        public void CreateSubPlayer(int type, ushort rotateZ)
+        {
+            eSubType = (MSG_BATTLE_SUB_TYPE)type;
+            listParam.Add(rotateZ);
+        }
+
+        public void CreateSubPlayer(int type, ushort rotateZ, byte bOffSkill, float fCharged)
+        {
+            CreateSubPlayer(type, rotateZ);
+            listParam.Add(bOffSkill);
+            this.fCharged = fCharged;
+        }
+
+        public void CreateSubAction(int type)
+        {
+            eSubType = (MSG_BATTLE_SUB_TYPE)type;
+        }
+
+        public void CreateSubBuff(int bBorn, int type, ushort x, ushort y)
+        {
+            eSubType = MSG_BATTLE_SUB_TYPE.BUFF;
+            listParam.Add(bBorn);
+            listParam.Add(type);
+            listParam.Add(x);
+            listParam.Add(y);
+        }
+
+        public void SendMsg()
+        {
+            // To be joined to the server stand-in, which relays the message back to the room.
+        }
+    }
+}

@@ -1,0 +1,122 @@
+// Stand-in for NGUI's UITweener: a factor from 0 to 1 over duration (after delay) while enabled; on a GameObject with a
+// UISlider the factor drives the slider's value.
+using UnityEngine;
+
+public class UITweener : MonoBehaviour
+{
+    public enum Style
+    {
+        Once,
+        Loop,
+        PingPong,
+    }
+
+    public Style style = Style.Once;
+    public float duration = 1f;
+    public float delay;
+    public int tweenGroup;
+
+    [SerializeField]
+    float mFactor;
+    float mAmountPerDelta = 1f;
+    bool mStarted;
+    float mStartTime;
+
+    public float tweenFactor
+    {
+        get { return mFactor; }
+        set
+        {
+            mFactor = Mathf.Clamp01(value);
+            Sample(mFactor, false);
+        }
+    }
+
+    public float amountPerDelta
+    {
+        get { return duration > 0f ? Mathf.Abs(mAmountPerDelta) / duration * Mathf.Sign(mAmountPerDelta) : 1000f * Mathf.Sign(mAmountPerDelta); }
+    }
+
+    // Plays forward (factor to 1) or backward (to 0) from the current factor, after delay.
+    public void Play(bool forward)
+    {
+        mAmountPerDelta = forward ? 1f : -1f;
+        mStarted = false;
+        enabled = true;
+    }
+
+    public void PlayForward() { Play(true); }
+    public void PlayReverse() { Play(false); }
+
+    public void ResetToBeginning()
+    {
+        mStarted = false;
+        mFactor = mAmountPerDelta < 0f ? 1f : 0f;
+        Sample(mFactor, false);
+    }
+
+    void Update()
+    {
+        if (!mStarted)
+        {
+            // The frame after Play only starts the clock, as in NGUI.
+            mStarted = true;
+            mStartTime = Time.time + delay;
+            return;
+        }
+        if (Time.time < mStartTime)
+        {
+            return;
+        }
+        mFactor += amountPerDelta * Time.deltaTime;
+        bool finished = false;
+        if (style == Style.Loop)
+        {
+            if (mFactor > 1f)
+            {
+                mFactor -= Mathf.Floor(mFactor);
+            }
+            else if (mFactor < 0f)
+            {
+                mFactor += 1f - Mathf.Ceil(mFactor);
+            }
+        }
+        else if (style == Style.PingPong)
+        {
+            if (mFactor > 1f)
+            {
+                mFactor = 1f - (mFactor - 1f);
+                mAmountPerDelta = -mAmountPerDelta;
+            }
+            else if (mFactor < 0f)
+            {
+                mFactor = -mFactor;
+                mAmountPerDelta = -mAmountPerDelta;
+            }
+        }
+        else if (mFactor >= 1f || mFactor <= 0f)
+        {
+            mFactor = Mathf.Clamp01(mFactor);
+            finished = true;
+        }
+        Sample(mFactor, finished);
+        if (finished)
+        {
+            enabled = false;
+        }
+    }
+
+    void Sample(float factor, bool isFinished)
+    {
+        OnUpdate(factor, isFinished);
+    }
+
+    protected virtual void OnUpdate(float factor, bool isFinished)
+    {
+        UISlider slider = GetComponent<UISlider>();
+        if (slider != null)
+        {
+            slider.value = factor;
+        }
+    }
+}

@@ -1,0 +1,129 @@
+// Stand-in for NGUI's widgets and helpers: UIWidget, UILabel, UISprite, UIAtlas, UITexture, UISlider, UIButton, UIPanel,
+// UIDrawCall, UIToggle, UIGrid, UICamera, RealTime. No drawing: they only hold the values the game sets and reads.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIWidget : MonoBehaviour
+{
+    public Color color = Color.white;
+    public int width = 100;
+    public int height = 100;
+
+    public float alpha
+    {
+        get { return color.a; }
+        set { color.a = value; }
+    }
+
+    public GameObject cachedGameObject { get { return gameObject; } }
+    public Transform cachedTransform { get { return transform; } }
+}
+
+public class UILabel : UIWidget
+{
+    public string text = "";
+}
+
+public class UISprite : UIWidget
+{
+    public string spriteName = "";
+    public UIAtlas atlas = UIAtlas.Get("");
+}
+
+// An atlas asset by name, with a blank material texture.
+public class UIAtlas : Object
+{
+    static readonly Dictionary<string, UIAtlas> s_atlases = new Dictionary<string, UIAtlas>();
+
+    public Material spriteMaterial;
+
+    public static UIAtlas Get(string name)
+    {
+        if (!s_atlases.TryGetValue(name, out UIAtlas atlas))
+        {
+            atlas = new UIAtlas();
+            atlas.name = name;
+            atlas.spriteMaterial = new Material();
+            atlas.spriteMaterial.name = name;
+            atlas.spriteMaterial.mainTexture = new Texture2D(128, 128);
+            s_atlases[name] = atlas;
+        }
+        return atlas;
+    }
+}
+
+public class UITexture : UIWidget
+{
+    public Texture mainTexture;
+}
+
+public class UISlider : MonoBehaviour
+{
+    [SerializeField]
+    float mValue = 1f;
+
+    public float value
+    {
+        get { return mValue; }
+        set { mValue = Mathf.Clamp01(value); }
+    }
+
+    // Game addition: animates the bar's background to progress; here the value goes there at once.
+    public void PlayAnimateBg(float progress)
+    {
+        value = progress;
+    }
+}
+
+public class UIButton : MonoBehaviour
+{
+    public bool isEnabled = true;
+}
+
+public class UIDrawCall : MonoBehaviour
+{
+    public enum Clipping
+    {
+        None,
+        SoftClip,
+        ConstrainButDontClip,
+    }
+}
+
+public class UIPanel : MonoBehaviour
+{
+    public UIDrawCall.Clipping clipping = UIDrawCall.Clipping.None;
+    public Vector4 baseClipRegion;
+    public float alpha = 1f;
+
+    public Transform cachedTransform { get { return transform; } }
+}
+
+public class UIToggle : MonoBehaviour
+{
+    public bool value;
+
+    // Game addition: the Lua the toggle's action runs (read by the guide).
+    public string functionLua = "";
+}
+
+public class UIGrid : MonoBehaviour
+{
+    // Game addition: the index-th item (child) of the grid, or null.
+    public Transform GetItem(int index)
+    {
+        return index >= 0 && index < transform.childCount ? transform.GetChild(index) : null;
+    }
+}
+
+public class UICamera : MonoBehaviour
+{
+    // Set by the host (the camera the UI is seen through).
+    public static Camera currentCamera;
+}
+
+public class RealTime : MonoBehaviour
+{
+    public static float time { get { return Time.realtimeSinceStartup; } }
+    public static float deltaTime { get { return Time.deltaTime; } }
+}
