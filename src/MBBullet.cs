@@ -5,7 +5,7 @@ using MB;
 /// <summary>
 /// A bullet of a skill: it moves in cells at its speed, spins at its angular speed, and hits the
 /// other side (a player's bullet the live monsters, a monster's bullet the team) through
-/// MBDamageFormula; the skill's status goes onto what it hits. A plain bullet ends at its first
+/// MBDamageFormula. A plain bullet ends at its first
 /// hit, a through bullet goes on; every bullet ends off the field or after LIFE seconds.
 /// </summary>
 public class MBBullet : MonoBehaviour
@@ -78,10 +78,6 @@ public class MBBullet : MonoBehaviour
             nDamage = m_Skill.m_skillParam.damage;
         }
         target.AddDamage(nDamage);
-        if (m_Skill.m_skillParam.status > 0 && !target.IsDead())
-        {
-            MBStatusModule.AttachStatus(target, m_Skill.m_skillParam.status);
-        }
     }
 
     public void End()

@@ -226,6 +226,14 @@ public class MBGame : MonoBehaviour
         return s_bPaused;
     }
 
+    /// <summary>
+    /// True while the active player may aim and shoot.
+    /// </summary>
+    public bool IsWaitingForShot()
+    {
+        return m_eState == eState.PlayerTurn && !s_bPaused && !CurActivePlayer.HasBeenShot();
+    }
+
     public void Win()
     {
         IsOver = true;
@@ -927,59 +935,62 @@ public class MBGame : MonoBehaviour
         }
         float dx = direction.x / len;
         float dy = direction.y / len;
+        // Left, right, up, down: the wall line, and t where the circle reaches it.
         if (dx < 0)
         {
-            AddWallHit(list, 0, (origin.x - radius) / -dx, new Vector2(1, 0), origin, dx, dy, distance);
+            AddWallHit(list, 0, (origin.x - radius) / -dx, origin, dx, dy, distance);
         }
         if (dx > 0)
         {
-            AddWallHit(list, 1, (MBMap.WIDTH - radius - origin.x) / dx, new Vector2(-1, 0), origin, dx, dy, distance);
+            AddWallHit(list, 1, (MBMap.WIDTH - radius - origin.x) / dx, origin, dx, dy, distance);
         }
         if (dy > 0)
         {
-            AddWallHit(list, 2, (MBMap.HEIGHT - radius - origin.y) / dy, new Vector2(0, -1), origin, dx, dy, distance);
+            AddWallHit(list, 2, (MBMap.HEIGHT - radius - origin.y) / dy, origin, dx, dy, distance);
         }
         if (dy < 0)
         {
-            AddWallHit(list, 3, (origin.y - radius) / -dy, new Vector2(0, 1), origin, dx, dy, distance);
+            AddWallHit(list, 3, (origin.y - radius) / -dy, origin, dx, dy, distance);
         }
     }
 
-    void AddWallHit(List<MyRaycastHit2D> list, int wall, float t, Vector2 normal, Vector3 origin, float dx, float dy, float distance)
+    /// <summary>
+    /// The hit's point is on the wall line level with the circle's centre at t, so
+    /// PlayerBall.GetPosByHit puts the ball just off the wall even from an overlap.
+    /// </summary>
+    void AddWallHit(List<MyRaycastHit2D> list, int wall, float t, Vector3 origin, float dx, float dy, float distance)
     {
         t = t < 0 ? 0 : t;
         if (t > distance)
         {
             return;
         }
+        float x = origin.x + dx * t;
+        float y = origin.y + dy * t;
         MyRaycastHit2D hit = new MyRaycastHit2D();
         hit.collider = m_Walls[wall].GetComponent<Collider2D>();
         hit.transform = m_Walls[wall].transform;
-        hit.normal = normal;
-        // The contact point is on the wall line, a radius from the centre against the normal.
-        hit.point = new Vector2(origin.x + dx * t - normal.x * MyRadius(origin, dx, dy, t, normal), origin.y + dy * t - normal.y * MyRadius(origin, dx, dy, t, normal));
+        switch (wall)
+        {
+            case 0:
+                hit.normal = new Vector2(1, 0);
+                hit.point = new Vector2(0, y);
+                break;
+            case 1:
+                hit.normal = new Vector2(-1, 0);
+                hit.point = new Vector2(MBMap.WIDTH, y);
+                break;
+            case 2:
+                hit.normal = new Vector2(0, -1);
+                hit.point = new Vector2(x, MBMap.HEIGHT);
+                break;
+            default:
+                hit.normal = new Vector2(0, 1);
+                hit.point = new Vector2(x, 0);
+                break;
+        }
         hit.distance = t;
         MBMap.Insert(list, hit);
-    }
-
-    float MyRadius(Vector3 origin, float dx, float dy, float t, Vector2 normal)
-    {
-        // Distance from the centre at t to the wall line along the normal.
-        float x = origin.x + dx * t;
-        float y = origin.y + dy * t;
-        if (normal.x > 0)
-        {
-            return x;
-        }
-        if (normal.x < 0)
-        {
-            return MBMap.WIDTH - x;
-        }
-        if (normal.y > 0)
-        {
-            return y;
-        }
-        return MBMap.HEIGHT - y;
     }
 
     /// <summary>

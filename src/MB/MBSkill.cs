@@ -134,10 +134,18 @@ namespace MB
             m_bNextCalled = false;
         }
 
+        /// <summary>
+        /// Fires the skill; its status (skill table "status", a status table id) goes onto the
+        /// owner.
+        /// </summary>
         public void Fire(float fTime)
         {
             m_bStart = true;
             m_fFireEnd = fTime + GetFireTime();
+            if (m_skillParam.status > 0)
+            {
+                MBStatusModule.AttachStatus(m_Owner, m_skillParam.status);
+            }
             Execute();
         }
 

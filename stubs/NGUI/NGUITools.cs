@@ -17,51 +17,24 @@ public static class NGUITools
         return go;
     }
 
-    public static GameObject AddChild(GameObject parent)
-    {
-        GameObject go = new GameObject();
-        if (parent != null)
-        {
-            go.transform.SetParent(parent.transform, false);
-            go.layer = parent.layer;
-        }
-        return go;
-    }
-
     // Moves child under parent, keeping its local position/rotation/scale.
-    public static void SetChild(GameObject parent, GameObject child)
-    {
-        child.transform.SetParent(parent == null ? null : parent.transform, false);
-    }
+    public static void SetChild(GameObject parent, GameObject child) { child.transform.SetParent(parent == null ? null : parent.transform, false); }
 
     public static void SetLayer(GameObject go, int layer)
     {
         go.layer = layer;
-        foreach (Transform child in go.transform)
-        {
-            SetLayer(child.gameObject, layer);
-        }
+        foreach (Transform child in go.transform) SetLayer(child.gameObject, layer);
     }
 
-    public static void Destroy(Object obj)
-    {
-        Object.Destroy(obj);
-    }
+    public static void Destroy(Object obj) { Object.Destroy(obj); }
 
     // The first descendant (depth first, inactive ones too) with that name.
     public static Transform FindChild(GameObject go, string name)
     {
         foreach (Transform child in go.transform)
         {
-            if (child.name == name)
-            {
-                return child;
-            }
-            Transform found = FindChild(child.gameObject, name);
-            if (found != null)
-            {
-                return found;
-            }
+            Transform found = child.name == name ? child : FindChild(child.gameObject, name);
+            if (found != null) return found;
         }
         return null;
     }
@@ -70,13 +43,7 @@ public static class NGUITools
     public static void PlayGroupTween(GameObject go, int group)
     {
         foreach (UITweener tw in go.GetComponentsInChildren<UITweener>(true))
-        {
-            if (tw.tweenGroup == group)
-            {
-                tw.Play(true);
-                tw.ResetToBeginning();
-            }
-        }
+            if (tw.tweenGroup == group) { tw.Play(true); tw.ResetToBeginning(); }
     }
 
     // Stops every tweener on go and under it; reset puts them back to their start, else they keep their factor.
@@ -84,62 +51,28 @@ public static class NGUITools
     {
         foreach (UITweener tw in go.GetComponentsInChildren<UITweener>(true))
         {
-            if (reset)
-            {
-                tw.ResetToBeginning();
-            }
+            if (reset) tw.ResetToBeginning();
             tw.enabled = false;
         }
     }
 
-    public static void SetSprite(UISprite sprite, string atlas, string spriteName)
-    {
-        sprite.atlas = UIAtlas.Get(atlas);
-        sprite.spriteName = spriteName;
-    }
+    public static void SetSprite(UISprite sprite, string atlas, string spriteName) { sprite.atlas = UIAtlas.Get(atlas); sprite.spriteName = spriteName; }
 
     public static T[] ToArray<T>(IEnumerable list)
     {
-        if (list == null)
-        {
-            return null;
-        }
+        if (list == null) return null;
         List<T> result = new List<T>();
-        foreach (object item in list)
-        {
-            result.Add((T)item);
-        }
+        foreach (object item in list) result.Add((T)item);
         return result.ToArray();
     }
 
-    public static T AddMissingComponent<T>(this GameObject go) where T : Component
-    {
-        T c = go.GetComponent<T>();
-        if (c == null)
-        {
-            c = go.AddComponent<T>();
-        }
-        return c;
-    }
+    public static T AddMissingComponent<T>(this GameObject go) where T : Component { return go.GetComponent<T>() ?? go.AddComponent<T>(); }
 
     // No particles are rendered.
-    public static void PlayAllParticle(this GameObject go)
-    {
-    }
+    public static void PlayAllParticle(this GameObject go) { }
 
     // Host side: what a touch on the control sends (only to an active GameObject, as NGUI's events).
-    public static void Click(GameObject go)
-    {
-        go.SendMessage("OnClick");
-    }
-
-    public static void Press(GameObject go, bool pressed)
-    {
-        go.SendMessage("OnPress", pressed);
-    }
-
-    public static void LongPress(GameObject go)
-    {
-        go.SendMessage("OnLongPress");
-    }
+    public static void Click(GameObject go) { go.SendMessage("OnClick"); }
+    public static void Press(GameObject go, bool pressed) { go.SendMessage("OnPress", pressed); }
+    public static void LongPress(GameObject go) { go.SendMessage("OnLongPress"); }
 }

@@ -4,38 +4,19 @@ using UnityEngine;
 
 public class UITweener : MonoBehaviour
 {
-    public enum Style
-    {
-        Once,
-        Loop,
-        PingPong,
-    }
+    public enum Style { Once, Loop, PingPong }
 
     public Style style = Style.Once;
     public float duration = 1f;
     public float delay;
     public int tweenGroup;
 
-    [SerializeField]
-    float mFactor;
+    [SerializeField] float mFactor;
     float mAmountPerDelta = 1f;
     bool mStarted;
     float mStartTime;
 
-    public float tweenFactor
-    {
-        get { return mFactor; }
-        set
-        {
-            mFactor = Mathf.Clamp01(value);
-            Sample(mFactor, false);
-        }
-    }
-
-    public float amountPerDelta
-    {
-        get { return duration > 0f ? Mathf.Abs(mAmountPerDelta) / duration * Mathf.Sign(mAmountPerDelta) : 1000f * Mathf.Sign(mAmountPerDelta); }
-    }
+    public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); Sample(mFactor); } }
 
     // Plays forward (factor to 1) or backward (to 0) from the current factor, after delay.
     public void Play(bool forward)
@@ -45,14 +26,11 @@ public class UITweener : MonoBehaviour
         enabled = true;
     }
 
-    public void PlayForward() { Play(true); }
-    public void PlayReverse() { Play(false); }
-
     public void ResetToBeginning()
     {
         mStarted = false;
         mFactor = mAmountPerDelta < 0f ? 1f : 0f;
-        Sample(mFactor, false);
+        Sample(mFactor);
     }
 
     void Update()
@@ -64,33 +42,20 @@ public class UITweener : MonoBehaviour
             mStartTime = Time.time + delay;
             return;
         }
-        if (Time.time < mStartTime)
-        {
-            return;
-        }
-        mFactor += amountPerDelta * Time.deltaTime;
+        if (Time.time < mStartTime) return;
+        float perDelta = duration > 0f ? Mathf.Abs(mAmountPerDelta) / duration * Mathf.Sign(mAmountPerDelta) : 1000f * Mathf.Sign(mAmountPerDelta);
+        mFactor += perDelta * Time.deltaTime;
         bool finished = false;
         if (style == Style.Loop)
         {
-            if (mFactor > 1f)
-            {
-                mFactor -= Mathf.Floor(mFactor);
-            }
-            else if (mFactor < 0f)
-            {
-                mFactor += 1f - Mathf.Ceil(mFactor);
-            }
+            if (mFactor > 1f) mFactor -= Mathf.Floor(mFactor);
+            else if (mFactor < 0f) mFactor += 1f - Mathf.Ceil(mFactor);
         }
         else if (style == Style.PingPong)
         {
-            if (mFactor > 1f)
+            if (mFactor > 1f || mFactor < 0f)
             {
-                mFactor = 1f - (mFactor - 1f);
-                mAmountPerDelta = -mAmountPerDelta;
-            }
-            else if (mFactor < 0f)
-            {
-                mFactor = -mFactor;
+                mFactor = mFactor > 1f ? 2f - mFactor : -mFactor;
                 mAmountPerDelta = -mAmountPerDelta;
             }
         }
@@ -99,24 +64,15 @@ public class UITweener : MonoBehaviour
             mFactor = Mathf.Clamp01(mFactor);
             finished = true;
         }
-        Sample(mFactor, finished);
-        if (finished)
-        {
-            enabled = false;
-        }
+        Sample(mFactor);
+        if (finished) enabled = false;
     }
 
-    void Sample(float factor, bool isFinished)
-    {
-        OnUpdate(factor, isFinished);
-    }
+    void Sample(float factor) { OnUpdate(factor); }
 
-    protected virtual void OnUpdate(float factor, bool isFinished)
+    protected virtual void OnUpdate(float factor)
     {
         UISlider slider = GetComponent<UISlider>();
-        if (slider != null)
-        {
-            slider.value = factor;
-        }
+        if (slider != null) slider.value = factor;
     }
 }

@@ -6,23 +6,12 @@ using UnityEngine;
 public class UIWidget : MonoBehaviour
 {
     public Color color = Color.white;
-    public int width = 100;
-    public int height = 100;
-
-    public float alpha
-    {
-        get { return color.a; }
-        set { color.a = value; }
-    }
-
-    public GameObject cachedGameObject { get { return gameObject; } }
-    public Transform cachedTransform { get { return transform; } }
+    public int width = 100, height = 100;
+    public float alpha { get { return color.a; } set { color.a = value; } }
+    public GameObject cachedGameObject => gameObject;
 }
 
-public class UILabel : UIWidget
-{
-    public string text = "";
-}
+public class UILabel : UIWidget { public string text = ""; }
 
 public class UISprite : UIWidget
 {
@@ -34,96 +23,48 @@ public class UISprite : UIWidget
 public class UIAtlas : Object
 {
     static readonly Dictionary<string, UIAtlas> s_atlases = new Dictionary<string, UIAtlas>();
-
     public Material spriteMaterial;
 
     public static UIAtlas Get(string name)
     {
         if (!s_atlases.TryGetValue(name, out UIAtlas atlas))
         {
-            atlas = new UIAtlas();
-            atlas.name = name;
-            atlas.spriteMaterial = new Material();
-            atlas.spriteMaterial.name = name;
-            atlas.spriteMaterial.mainTexture = new Texture2D(128, 128);
-            s_atlases[name] = atlas;
+            Material m = new Material { name = name, mainTexture = new Texture { width = 128, height = 128 } };
+            s_atlases[name] = atlas = new UIAtlas { name = name, spriteMaterial = m };
         }
         return atlas;
     }
 }
 
-public class UITexture : UIWidget
-{
-    public Texture mainTexture;
-}
+public class UITexture : UIWidget { public Texture mainTexture; }
 
 public class UISlider : MonoBehaviour
 {
-    [SerializeField]
-    float mValue = 1f;
-
-    public float value
-    {
-        get { return mValue; }
-        set { mValue = Mathf.Clamp01(value); }
-    }
-
+    [SerializeField] float mValue = 1f;
+    public float value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
     // Game addition: animates the bar's background to progress; here the value goes there at once.
-    public void PlayAnimateBg(float progress)
-    {
-        value = progress;
-    }
+    public void PlayAnimateBg(float progress) { value = progress; }
 }
 
-public class UIButton : MonoBehaviour
-{
-    public bool isEnabled = true;
-}
-
-public class UIDrawCall : MonoBehaviour
-{
-    public enum Clipping
-    {
-        None,
-        SoftClip,
-        ConstrainButDontClip,
-    }
-}
+public class UIButton : MonoBehaviour { public bool isEnabled = true; }
+public class UIDrawCall : MonoBehaviour { public enum Clipping { None, SoftClip, ConstrainButDontClip } }
 
 public class UIPanel : MonoBehaviour
 {
     public UIDrawCall.Clipping clipping = UIDrawCall.Clipping.None;
     public Vector4 baseClipRegion;
-    public float alpha = 1f;
-
-    public Transform cachedTransform { get { return transform; } }
+    public Transform cachedTransform => transform;
 }
 
-public class UIToggle : MonoBehaviour
-{
-    public bool value;
-
-    // Game addition: the Lua the toggle's action runs (read by the guide).
-    public string functionLua = "";
-}
+// Game addition: the Lua the toggle's action runs (read by the guide).
+public class UIToggle : MonoBehaviour { public string functionLua = ""; }
 
 public class UIGrid : MonoBehaviour
 {
     // Game addition: the index-th item (child) of the grid, or null.
-    public Transform GetItem(int index)
-    {
-        return index >= 0 && index < transform.childCount ? transform.GetChild(index) : null;
-    }
+    public Transform GetItem(int index) { var c = transform.m_children; return index >= 0 && index < c.Count ? c[index] : null; }
 }
 
-public class UICamera : MonoBehaviour
-{
-    // Set by the host (the camera the UI is seen through).
-    public static Camera currentCamera;
-}
-
-public class RealTime : MonoBehaviour
-{
-    public static float time { get { return Time.realtimeSinceStartup; } }
-    public static float deltaTime { get { return Time.deltaTime; } }
-}
+// currentCamera is set by the host (the camera the UI is seen through).
+public class UICamera : MonoBehaviour { public static Camera currentCamera; }
+public class RealTime : MonoBehaviour { public static float time => Time.realtimeSinceStartup; }

@@ -2,20 +2,14 @@
 // only the calls the game makes (LuaDataMgrLib and LuaSystem).
 namespace UniLua
 {
-    // A C# function called from Lua: its arguments are the stack (1..GetTop()); it pushes its
-    // results and returns how many it pushed.
+    // A C# function called from Lua: its arguments are the stack (1..GetTop()); it pushes its results and returns how many.
     public delegate int CSharpFunctionDelegate(ILuaState lua);
 
     public struct NameFuncPair
     {
         public string name;
         public CSharpFunctionDelegate func;
-
-        public NameFuncPair(string name, CSharpFunctionDelegate func)
-        {
-            this.name = name;
-            this.func = func;
-        }
+        public NameFuncPair(string name, CSharpFunctionDelegate func) { this.name = name; this.func = func; }
     }
 
     public interface ILuaState

@@ -10,10 +10,7 @@ namespace UniLua
 {
     public static class LuaAPI
     {
-        public static ILuaState NewState()
-        {
-            return new LuaState();
-        }
+        public static ILuaState NewState() => new LuaState();
     }
 
     public class LuaState : ILuaState
@@ -21,78 +18,33 @@ namespace UniLua
         Script m_Script = new Script(CoreModules.None);
         List<DynValue> m_Stack = new List<DynValue>();
 
-        // MoonSharp takes the loaded UnityEngine.* stand-in types for Unity: on first use it prints
-        // that Unity's Resources cannot be found (kept off the console here), and its print goes
-        // nowhere (sent to the console in the constructor).
+        // MoonSharp takes the UnityEngine.* stand-ins for Unity: its warm-up message is kept off the console and
+        // its print goes to the console.
         static LuaState()
         {
             TextWriter console = Console.Out;
             Console.SetOut(TextWriter.Null);
-            try
-            {
-                Script.WarmUp();
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            try { Script.WarmUp(); }
+            finally { Console.SetOut(console); }
         }
 
-        public LuaState()
-        {
-            m_Script.Options.DebugPrint = Console.WriteLine;
-        }
+        public LuaState() { m_Script.Options.DebugPrint = Console.WriteLine; }
 
         // Index 1..n from the bottom, -1..-n from the top; outside the stack is nil.
         DynValue At(int index)
         {
             int i = index > 0 ? index - 1 : m_Stack.Count + index;
-            if (i < 0 || i >= m_Stack.Count)
-                return DynValue.Nil;
-            return m_Stack[i];
+            return i < 0 || i >= m_Stack.Count ? DynValue.Nil : m_Stack[i];
         }
 
-        public int GetTop()
-        {
-            return m_Stack.Count;
-        }
-
-        public void Pop(int n)
-        {
-            m_Stack.RemoveRange(m_Stack.Count - n, n);
-        }
-
-        public void PushString(string s)
-        {
-            m_Stack.Add(DynValue.NewString(s));
-        }
-
-        public void PushInteger(int n)
-        {
-            m_Stack.Add(DynValue.NewNumber(n));
-        }
-
-        public void PushCSharpFunction(CSharpFunctionDelegate f)
-        {
-            m_Stack.Add(DynValue.NewCallback((ctx, args) => Invoke(f, args)));
-        }
-
-        public int ToInteger(int index)
-        {
-            double? d = At(index).CastToNumber();
-            return d.HasValue ? (int)d.Value : 0;
-        }
-
-        public void GetGlobal(string name)
-        {
-            m_Stack.Add(m_Script.Globals.Get(name));
-        }
-
-        public void SetGlobal(string name)
-        {
-            m_Script.Globals.Set(name, At(-1));
-            Pop(1);
-        }
+        public int GetTop() => m_Stack.Count;
+        public void Pop(int n) { m_Stack.RemoveRange(m_Stack.Count - n, n); }
+        public void PushString(string s) { m_Stack.Add(DynValue.NewString(s)); }
+        public void PushInteger(int n) { m_Stack.Add(DynValue.NewNumber(n)); }
+        public void PushCSharpFunction(CSharpFunctionDelegate f) { m_Stack.Add(Callback(f)); }
+        public int ToInteger(int index) => (int)(At(index).CastToNumber() ?? 0);
+        public void GetGlobal(string name) { m_Stack.Add(m_Script.Globals.Get(name)); }
+        public void SetGlobal(string name) { m_Script.Globals.Set(name, At(-1)); Pop(1); }
 
         // Pops the function and its arguments, pushes numResults results (-1: all of them).
         public void Call(int numArgs, int numResults)
@@ -102,25 +54,15 @@ namespace UniLua
             DynValue[] args = m_Stack.GetRange(funcIndex + 1, numArgs).ToArray();
             m_Stack.RemoveRange(funcIndex, numArgs + 1);
             DynValue ret = m_Script.Call(func, args);
-            DynValue[] results;
-            if (ret.Type == DataType.Tuple)
-                results = ret.Tuple;
-            else if (ret.Type == DataType.Void)
-                results = new DynValue[0];
-            else
-                results = new DynValue[] { ret };
+            DynValue[] results = ret.Type == DataType.Tuple ? ret.Tuple : ret.Type == DataType.Void ? new DynValue[0] : new[] { ret };
             int count = numResults < 0 ? results.Length : numResults;
-            for (int i = 0; i < count; ++i)
-            {
-                m_Stack.Add(i < results.Length ? results[i] : DynValue.Nil);
-            }
+            for (int i = 0; i < count; ++i) m_Stack.Add(i < results.Length ? results[i] : DynValue.Nil);
         }
 
         public string L_CheckString(int narg)
         {
             DynValue v = At(narg);
-            if (v.Type != DataType.String && v.Type != DataType.Number)
-                ArgError(narg, "string", v);
+            if (v.Type != DataType.String && v.Type != DataType.Number) ArgError(narg, "string", v);
             return v.CastToString();
         }
 
@@ -128,73 +70,51 @@ namespace UniLua
         {
             DynValue v = At(narg);
             double? d = v.CastToNumber();
-            if (!d.HasValue)
-                ArgError(narg, "number", v);
+            if (!d.HasValue) ArgError(narg, "number", v);
             return (int)d.Value;
         }
 
-        public int L_Error(string fmt)
-        {
-            throw new ScriptRuntimeException(fmt);
-        }
+        public int L_Error(string fmt) { throw new ScriptRuntimeException(fmt); }
 
         public void L_NewLib(NameFuncPair[] define)
         {
             Table lib = new Table(m_Script);
-            for (int i = 0; i < define.Length; ++i)
-            {
-                CSharpFunctionDelegate f = define[i].func;
-                lib.Set(define[i].name, DynValue.NewCallback((ctx, args) => Invoke(f, args)));
-            }
+            foreach (NameFuncPair p in define) lib.Set(p.name, Callback(p.func));
             m_Stack.Add(DynValue.NewTable(lib));
         }
 
-        // Calls openFunc with the module name, leaves its result on the stack and, if global,
-        // also sets it as the global of that name.
+        // Calls openFunc with the module name, leaves its result on the stack and, if global, sets that global too.
         public void L_RequireF(string moduleName, CSharpFunctionDelegate openFunc, bool global)
         {
             PushCSharpFunction(openFunc);
             PushString(moduleName);
             Call(1, 1);
-            if (global)
-                m_Script.Globals.Set(moduleName, At(-1));
+            if (global) m_Script.Globals.Set(moduleName, At(-1));
         }
 
-        public void L_OpenLibs()
-        {
-            m_Script.Globals.RegisterCoreModules(CoreModules.Preset_Default);
-        }
+        public void L_OpenLibs() { m_Script.Globals.RegisterCoreModules(CoreModules.Preset_Default); }
+        public void L_DoString(string s) { m_Script.DoString(s); }
 
-        public void L_DoString(string s)
+        // Runs f on a stack of its own holding the arguments; its results are the top values it reports.
+        DynValue Callback(CSharpFunctionDelegate f)
         {
-            m_Script.DoString(s);
-        }
-
-        // Runs f on a stack of its own holding the arguments; its results are the top values it
-        // reports.
-        DynValue Invoke(CSharpFunctionDelegate f, CallbackArguments args)
-        {
-            List<DynValue> saved = m_Stack;
-            m_Stack = new List<DynValue>();
-            try
+            return DynValue.NewCallback((ctx, args) =>
             {
-                for (int i = 0; i < args.Count; ++i)
+                List<DynValue> saved = m_Stack;
+                m_Stack = new List<DynValue>();
+                try
                 {
-                    m_Stack.Add(args[i]);
+                    for (int i = 0; i < args.Count; ++i) m_Stack.Add(args[i]);
+                    int n = f(this);
+                    if (n == 0) return DynValue.Void;
+                    DynValue[] results = m_Stack.GetRange(m_Stack.Count - n, n).ToArray();
+                    return n == 1 ? results[0] : DynValue.NewTuple(results);
                 }
-                int n = f(this);
-                if (n == 0)
-                    return DynValue.Void;
-                DynValue[] results = m_Stack.GetRange(m_Stack.Count - n, n).ToArray();
-                return n == 1 ? results[0] : DynValue.NewTuple(results);
-            }
-            finally
-            {
-                m_Stack = saved;
-            }
+                finally { m_Stack = saved; }
+            });
         }
 
-        void ArgError(int narg, string expected, DynValue got)
+        static void ArgError(int narg, string expected, DynValue got)
         {
             throw new ScriptRuntimeException("bad argument #" + narg + " (" + expected + " expected, got " + got.Type.ToLuaTypeString() + ")");
         }

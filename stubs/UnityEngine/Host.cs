@@ -9,15 +9,12 @@ namespace UnityEngine
         static readonly List<GameObject> s_objects = new List<GameObject>();
         static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
-        static readonly List<KeyValuePair<Object, double>> s_destroyLater = new List<KeyValuePair<Object, double>>();
-
-        internal static double s_time;
-        internal static double s_realtime;
+        internal static double s_time, s_realtime;
         internal static float s_deltaTime;
         internal static int s_frameCount;
 
         // One frame: advance time and input, Start/Update every live active enabled MonoBehaviour in creation
-        // order, resume the due coroutines, then LateUpdate.
+        // order, then resume the due coroutines.
         public static void Tick(float deltaTime)
         {
             s_frameCount++;
@@ -25,61 +22,23 @@ namespace UnityEngine
             s_time += deltaTime;
             s_realtime += deltaTime;
             Input.NewFrame();
-
-            for (int i = 0; i < s_destroyLater.Count; ++i)
+            foreach (MonoBehaviour mb in s_behaviours.ToArray())
             {
-                if (s_destroyLater[i].Value <= s_time)
-                {
-                    Object.Destroy(s_destroyLater[i].Key);
-                    s_destroyLater.RemoveAt(i--);
-                }
-            }
-
-            MonoBehaviour[] behaviours = s_behaviours.ToArray();
-            foreach (MonoBehaviour mb in behaviours)
-            {
-                if (!Runs(mb))
-                {
-                    continue;
-                }
+                if (!Runs(mb)) continue;
                 if (!mb.m_started)
                 {
                     mb.m_started = true;
                     mb.CallMessage("Start");
-                    if (!Runs(mb))
-                    {
-                        continue;
-                    }
+                    if (!Runs(mb)) continue;
                 }
                 mb.CallMessage("Update");
             }
-
             foreach (Coroutine c in s_coroutines.ToArray())
             {
-                if (c.m_done)
-                {
-                    continue;
-                }
-                if (c.m_owner.m_destroyed || !c.m_owner.gameObject.activeInHierarchy)
-                {
-                    c.m_done = true;
-                    continue;
-                }
-                if (c.Ready())
-                {
-                    c.Step();
-                }
+                if (!c.m_done && (c.m_owner.m_destroyed || !c.m_owner.gameObject.activeInHierarchy)) c.m_done = true;
+                else if (c.Ready()) c.Step();
             }
             s_coroutines.RemoveAll(c => c.m_done);
-
-            foreach (MonoBehaviour mb in behaviours)
-            {
-                if (Runs(mb) && mb.m_started)
-                {
-                    mb.CallMessage("LateUpdate");
-                }
-            }
-
             s_behaviours.RemoveAll(mb => mb.m_destroyed);
             s_objects.RemoveAll(go => go.m_destroyed);
         }
@@ -90,17 +49,12 @@ namespace UnityEngine
             foreach (GameObject go in s_objects)
             {
                 go.m_destroyed = true;
-                foreach (Component c in go.m_components)
-                {
-                    c.m_destroyed = true;
-                }
+                foreach (Component c in go.m_components) c.m_destroyed = true;
             }
             s_objects.Clear();
             s_behaviours.Clear();
             s_coroutines.Clear();
-            s_destroyLater.Clear();
-            s_time = 0;
-            s_realtime = 0;
+            s_time = s_realtime = 0;
             s_deltaTime = 0;
             s_frameCount = 0;
             Input.Reset();
@@ -109,38 +63,19 @@ namespace UnityEngine
             UICamera.currentCamera = null;
         }
 
-        static bool Runs(MonoBehaviour mb)
-        {
-            return !mb.m_destroyed && mb.m_enabled && mb.m_gameObject.activeInHierarchy;
-        }
-
+        static bool Runs(MonoBehaviour mb) => !mb.m_destroyed && mb.m_enabled && mb.m_gameObject.activeInHierarchy;
         internal static void RegisterObject(GameObject go) { s_objects.Add(go); }
         internal static void RegisterBehaviour(MonoBehaviour mb) { s_behaviours.Add(mb); }
-        internal static IEnumerable<GameObject> Objects() { return s_objects; }
+        internal static IEnumerable<GameObject> Objects() => s_objects;
         internal static void AddCoroutine(Coroutine c) { s_coroutines.Add(c); }
-
-        internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> match)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (Coroutine c in s_coroutines)
-            {
-                if (c.m_owner == (object)owner && match(c))
-                {
-                    c.m_done = true;
-                }
-            }
-        }
-
-        internal static void DestroyLater(Object obj, float t)
-        {
-            s_destroyLater.Add(new KeyValuePair<Object, double>(obj, s_time + t));
+            foreach (Coroutine c in s_coroutines) if (c.m_owner == (object)owner) c.m_done = true;
         }
 
         internal static void CallAwake(MonoBehaviour mb)
         {
-            if (mb.m_awoken)
-            {
-                return;
-            }
+            if (mb.m_awoken) return;
             mb.m_awoken = true;
             mb.CallMessage("Awake");
         }
@@ -148,59 +83,36 @@ namespace UnityEngine
         // Awake for the not yet awoken MonoBehaviours of the scene objects under go that are active in the hierarchy.
         internal static void AwakeTree(GameObject go)
         {
-            if (go.m_isAsset || !go.activeInHierarchy)
-            {
-                return;
-            }
-            foreach (Component c in go.m_components.ToArray())
-            {
-                if (c is MonoBehaviour mb && !mb.m_destroyed)
-                {
-                    CallAwake(mb);
-                }
-            }
-            foreach (Transform child in go.transform.m_children.ToArray())
-            {
-                AwakeTree(child.m_gameObject);
-            }
+            if (go.m_isAsset || !go.activeInHierarchy) return;
+            foreach (Component c in go.m_components.ToArray()) if (c is MonoBehaviour mb && !mb.m_destroyed) CallAwake(mb);
+            foreach (Transform child in go.transform.m_children.ToArray()) AwakeTree(child.m_gameObject);
         }
     }
 
     public static class Time
     {
-        public static float time { get { return (float)EngineHost.s_time; } }
-        public static float deltaTime { get { return EngineHost.s_deltaTime; } }
-        public static float realtimeSinceStartup { get { return (float)EngineHost.s_realtime; } }
-        public static int frameCount { get { return EngineHost.s_frameCount; } }
+        public static float time => (float)EngineHost.s_time;
+        public static float deltaTime => EngineHost.s_deltaTime;
+        public static float realtimeSinceStartup => (float)EngineHost.s_realtime;
+        public static int frameCount => EngineHost.s_frameCount;
     }
 
     public static class Input
     {
         static Vector3 s_mouse;
-        static bool s_held;
-        static bool s_pendingDown;
-        static bool s_pendingUp;
-        static bool s_down;
-        static bool s_up;
+        static bool s_held, s_pendingDown, s_pendingUp, s_down, s_up;
 
-        public static Vector3 mousePosition { get { return s_mouse; } }
-
-        public static bool GetMouseButton(int button) { return button == 0 && s_held; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && s_down; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && s_up; }
+        public static Vector3 mousePosition => s_mouse;
+        public static bool GetMouseButton(int button) => button == 0 && s_held;
+        public static bool GetMouseButtonDown(int button) => button == 0 && s_down;
+        public static bool GetMouseButtonUp(int button) => button == 0 && s_up;
 
         // Host side: the mouse (screen pixels, origin bottom-left) and the left button; Down/Up show for the next Tick.
         public static void SetMouse(Vector3 screenPos, bool buttonHeld)
         {
             s_mouse = screenPos;
-            if (buttonHeld && !s_held)
-            {
-                s_pendingDown = true;
-            }
-            if (!buttonHeld && s_held)
-            {
-                s_pendingUp = true;
-            }
+            s_pendingDown |= buttonHeld && !s_held;
+            s_pendingUp |= !buttonHeld && s_held;
             s_held = buttonHeld;
         }
 
@@ -208,65 +120,35 @@ namespace UnityEngine
         {
             s_down = s_pendingDown;
             s_up = s_pendingUp;
-            s_pendingDown = false;
-            s_pendingUp = false;
+            s_pendingDown = s_pendingUp = false;
         }
 
-        internal static void Reset()
-        {
-            s_mouse = Vector3.zero;
-            s_held = s_pendingDown = s_pendingUp = s_down = s_up = false;
-        }
+        internal static void Reset() { s_mouse = Vector3.zero; s_held = s_pendingDown = s_pendingUp = s_down = s_up = false; }
     }
 
     public static class Screen
     {
         public static int width { get; private set; }
         public static int height { get; private set; }
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
+        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
     }
 
     public static class Random
     {
-        static int s_seed = Environment.TickCount;
-        static System.Random s_random = new System.Random(s_seed);
-
-        public static int seed
-        {
-            get { return s_seed; }
-            set
-            {
-                s_seed = value;
-                s_random = new System.Random(value);
-            }
-        }
-
-        public static float value { get { return (float)s_random.NextDouble(); } }
+        static System.Random s_random = new System.Random();
 
         // min inclusive, max exclusive (min when they are equal).
         public static int Range(int min, int max)
         {
-            if (min == max)
-            {
-                return min;
-            }
+            if (min == max) return min;
             return min < max ? s_random.Next(min, max) : s_random.Next(max + 1, min + 1);
         }
 
-        public static float Range(float min, float max)
-        {
-            return min + (max - min) * (float)s_random.NextDouble();
-        }
+        public static float Range(float min, float max) => min + (max - min) * (float)s_random.NextDouble();
     }
 
     public static class Debug
     {
-        public static void Log(object message) { Console.WriteLine(message); }
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
     }

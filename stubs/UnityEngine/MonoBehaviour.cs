@@ -8,159 +8,81 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        internal bool m_awoken;
-        internal bool m_started;
+        internal bool m_awoken, m_started;
 
         public Coroutine StartCoroutine(IEnumerator routine)
-        {
-            return StartCoroutineCore(routine, null);
-        }
-
-        // Runs an IEnumerator method of this class (any access, no parameters) by name.
-        public Coroutine StartCoroutine(string methodName)
-        {
-            MethodInfo m = FindMethod(GetType(), methodName, 0);
-            if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started: no such method on " + GetType().Name);
-                return null;
-            }
-            IEnumerator routine = (IEnumerator)m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, null, null);
-            return StartCoroutineCore(routine, methodName);
-        }
-
-        Coroutine StartCoroutineCore(IEnumerator routine, string methodName)
         {
             if (m_gameObject == null || !m_gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
-            Coroutine c = new Coroutine(this, routine, methodName);
+            Coroutine c = new Coroutine(this, routine);
             EngineHost.AddCoroutine(c);
             c.Step();
             return c;
         }
 
-        public void StopCoroutine(string methodName)
+        // Runs an IEnumerator method of this class (any access, no parameters) by name.
+        public Coroutine StartCoroutine(string methodName)
         {
-            EngineHost.StopCoroutines(this, c => c.m_method == methodName);
+            MethodInfo m = FindMethod(GetType(), methodName, 0);
+            if (m != null && typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
+                return StartCoroutine((IEnumerator)m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, null, null));
+            Debug.LogError("Coroutine '" + methodName + "' couldn't be started: no such method on " + GetType().Name);
+            return null;
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            EngineHost.StopCoroutines(this, c => c.m_root == routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            EngineHost.StopCoroutines(this, c => true);
-        }
+        public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
 
         // Calls a method by name like Unity's messages: any access, on the class chain; with a value, a
         // one-parameter method taking it is preferred, else a parameterless one.
         internal void CallMessage(string methodName, object value = null)
         {
-            MethodInfo m = null;
-            if (value != null)
-            {
-                m = FindMethod(GetType(), methodName, 1);
-                if (m != null && !m.GetParameters()[0].ParameterType.IsInstanceOfType(value))
-                {
-                    m = null;
-                }
-            }
-            if (m != null)
-            {
+            MethodInfo m = value == null ? null : FindMethod(GetType(), methodName, 1);
+            if (m != null && m.GetParameters()[0].ParameterType.IsInstanceOfType(value))
                 m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, new object[] { value }, null);
-                return;
-            }
-            m = FindMethod(GetType(), methodName, 0);
-            if (m != null)
-            {
-                m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, null, null);
-            }
-        }
-
-        internal bool HasMessage(string methodName)
-        {
-            return FindMethod(GetType(), methodName, 0) != null;
+            else
+                FindMethod(GetType(), methodName, 0)?.Invoke(this, BindingFlags.DoNotWrapExceptions, null, null, null);
         }
 
         static readonly Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
 
         static MethodInfo FindMethod(Type type, string name, int paramCount)
         {
-            (Type, string, int) key = (type, name, paramCount);
-            if (s_methods.TryGetValue(key, out MethodInfo found))
-            {
-                return found;
-            }
-            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
+            var key = (type, name, paramCount);
+            if (s_methods.TryGetValue(key, out MethodInfo found)) return found;
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length == paramCount)
-                    {
-                        found = m;
-                        break;
-                    }
-                }
-                if (found != null)
-                {
-                    break;
-                }
-            }
-            s_methods[key] = found;
-            return found;
+                    if (m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length == paramCount) { found = m; break; }
+            return s_methods[key] = found;
         }
     }
 
-    public class YieldInstruction
-    {
-    }
+    public class YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float m_seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            m_seconds = seconds;
-        }
+        public WaitForSeconds(float seconds) { m_seconds = seconds; }
     }
 
     // A running coroutine: a stack of IEnumerators (a yielded IEnumerator runs to completion first).
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_owner;
-        internal readonly IEnumerator m_root;
-        internal readonly string m_method;
-        internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
+        readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal bool m_done;
-        internal int m_waitFrame;
-        internal double m_waitUntil = -1;
-        internal Coroutine m_waitFor;
+        int m_waitFrame;
+        double m_waitUntil = -1;
+        Coroutine m_waitFor;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string method)
-        {
-            m_owner = owner;
-            m_root = routine;
-            m_method = method;
-            m_stack.Push(routine);
-        }
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { m_owner = owner; m_stack.Push(routine); }
 
         internal bool Ready()
         {
-            if (m_done || Time.frameCount <= m_waitFrame)
-            {
-                return false;
-            }
-            if (m_waitUntil >= 0 && EngineHost.s_time < m_waitUntil)
-            {
-                return false;
-            }
-            return m_waitFor == null || m_waitFor.m_done;
+            return !m_done && Time.frameCount > m_waitFrame && (m_waitUntil < 0 || EngineHost.s_time >= m_waitUntil)
+                && (m_waitFor == null || m_waitFor.m_done);
         }
 
         // Runs until the next yield that waits (null, WaitForSeconds, a Coroutine) or the end.
@@ -172,15 +94,8 @@ namespace UnityEngine
             {
                 IEnumerator top = m_stack.Peek();
                 bool more;
-                try
-                {
-                    more = top.MoveNext();
-                }
-                catch
-                {
-                    m_done = true;
-                    throw;
-                }
+                try { more = top.MoveNext(); }
+                catch { m_done = true; throw; }
                 if (!more)
                 {
                     m_stack.Pop();
@@ -188,20 +103,10 @@ namespace UnityEngine
                     continue;
                 }
                 object current = top.Current;
-                if (current is IEnumerator nested)
-                {
-                    m_stack.Push(nested);
-                    continue;
-                }
+                if (current is IEnumerator nested) { m_stack.Push(nested); continue; }
                 m_waitFrame = Time.frameCount;
-                if (current is WaitForSeconds w)
-                {
-                    m_waitUntil = EngineHost.s_time + w.m_seconds;
-                }
-                else if (current is Coroutine c)
-                {
-                    m_waitFor = c;
-                }
+                if (current is WaitForSeconds w) m_waitUntil = EngineHost.s_time + w.m_seconds;
+                else m_waitFor = current as Coroutine;
                 return;
             }
         }

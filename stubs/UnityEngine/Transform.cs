@@ -12,97 +12,35 @@ namespace UnityEngine
         internal Quaternion m_localRotation = Quaternion.identity;
         internal Vector3 m_localScale = Vector3.one;
 
-        internal Transform()
-        {
-        }
+        internal Transform() { }
 
-        public Vector3 localPosition
-        {
-            get { return m_localPosition; }
-            set { m_localPosition = value; }
-        }
-
-        public Quaternion localRotation
-        {
-            get { return m_localRotation; }
-            set { m_localRotation = value; }
-        }
-
-        public Vector3 localScale
-        {
-            get { return m_localScale; }
-            set { m_localScale = value; }
-        }
-
+        public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
+        public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
+        public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
         public Vector3 position
         {
             get { return m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition); }
             set { m_localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
         }
-
         public Quaternion rotation
         {
             get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
             set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
         }
-
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return m_localRotation.eulerAngles; }
-            set { m_localRotation = Quaternion.Euler(value); }
-        }
-
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
         // World scale, ignoring the skew a rotated non-uniform parent scale would give.
-        public Vector3 lossyScale
-        {
-            get { return m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); }
-        }
-
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-
-        public Transform parent
-        {
-            get { return m_parent; }
-            set { SetParent(value, true); }
-        }
-
-        public Transform root
-        {
-            get { return m_parent == null ? this : m_parent.root; }
-        }
-
-        public int childCount { get { return m_children.Count; } }
-
-        public Transform GetChild(int index) { return m_children[index]; }
-
-        public void SetParent(Transform parent)
-        {
-            SetParent(parent, true);
-        }
+        internal Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
+        public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
 
         // worldPositionStays keeps the world position/rotation/scale (Unity's `parent =`); false keeps the local values.
         public void SetParent(Transform parent, bool worldPositionStays)
         {
-            Vector3 pos = position;
+            Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
-            Vector3 scale = lossyScale;
-            if (m_parent != null)
-            {
-                m_parent.m_children.Remove(this);
-            }
+            if (m_parent != null) m_parent.m_children.Remove(this);
             m_parent = parent;
-            if (parent != null)
-            {
-                parent.m_children.Add(this);
-            }
+            if (parent != null) parent.m_children.Add(this);
             if (worldPositionStays)
             {
                 rotation = rot;
@@ -110,10 +48,7 @@ namespace UnityEngine
                 Vector3 ps = parent == null ? Vector3.one : parent.lossyScale;
                 m_localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
             }
-            if (m_gameObject.activeInHierarchy)
-            {
-                EngineHost.AwakeTree(m_gameObject);
-            }
+            if (m_gameObject.activeInHierarchy) EngineHost.AwakeTree(m_gameObject);
         }
 
         // A direct child by name, or a path of children "a/b".
@@ -122,20 +57,8 @@ namespace UnityEngine
             Transform t = this;
             foreach (string part in name.Split('/'))
             {
-                Transform next = null;
-                foreach (Transform c in t.m_children)
-                {
-                    if (c.m_gameObject.name == part)
-                    {
-                        next = c;
-                        break;
-                    }
-                }
-                if (next == null)
-                {
-                    return null;
-                }
-                t = next;
+                t = t.m_children.Find(c => c.m_gameObject.name == part);
+                if (t == null) return null;
             }
             return t;
         }
@@ -153,17 +76,7 @@ namespace UnityEngine
             return new Vector3(Div(v.x, m_localScale.x), Div(v.y, m_localScale.y), Div(v.z, m_localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-
-        public IEnumerator GetEnumerator()
-        {
-            return m_children.ToArray().GetEnumerator();
-        }
-
-        static float Div(float a, float b)
-        {
-            return b == 0f ? 0f : a / b;
-        }
+        public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
+        static float Div(float a, float b) => b == 0f ? 0f : a / b;
     }
 }
