@@ -1,0 +1,29 @@
+using System.IO;
+
+/// <summary>
+/// The tests' one fixture: a fresh user data folder, the scene as the start makes it, and a battle.
+/// </summary>
+public static class Fixture
+{
+    static readonly string s_folder = Path.Combine(Path.GetTempPath(), "ballgame-tests-" + System.Environment.ProcessId);
+
+    public static MBGame Start(int idMap, bool bMulti = false, params int[] idTypes)
+    {
+        if (Directory.Exists(s_folder))
+        {
+            Directory.Delete(s_folder, true);
+        }
+        DataMgr.DataFolder = s_folder;
+        DataMgr.Instance().Load();
+        MBGame game = BattleHost.CreateScene(1);
+        if (idTypes.Length == 0)
+        {
+            game.StartBattle(idMap, BattleHost.Soldiers(bMulti ? 4 : 1), bMulti);
+        }
+        else
+        {
+            game.StartBattle(idMap, BattleHost.Soldiers(bMulti ? 4 : 1), bMulti, idTypes);
+        }
+        return game;
+    }
+}
