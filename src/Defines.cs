@@ -21,10 +21,12 @@ public enum BUFF_TYPE
 }
 
 /// <summary>
-/// What a replay step records; no member is named by the code.
+/// What a replay step records: a shot (nData1 the arrow angle, nData2 the off-skill flag, strData1
+/// the shooter's name).
 /// </summary>
 public enum ReplayAction
 {
+    Shoot,
 }
 
 /// <summary>

@@ -31,6 +31,10 @@ public class LuaSystem
         // appends GuideClick() (go on to the next node).
         RegisterFunction("SaveRookie", SaveRookie);
         RegisterFunction("GuideClick", GuideClick);
+        RegisterFunction("BattleHeadClick", BattleHeadClick);
+        // The OK of the tutorial picture (window_guide) and the tap on the typed help (window_guiderole).
+        RegisterFunction("RookieOK", l => { UIImgRookie.Instance.OnOK(); return 0; });
+        RegisterFunction("RookieHelpClick", l => { UIRookieHelp.OnClick(); return 0; });
 
         string[] files = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "res", "lua"), "*.lua");
         Array.Sort(files, StringComparer.Ordinal);
@@ -74,6 +78,12 @@ public class LuaSystem
     static int GuideClick(ILuaState lua)
     {
         Rookie.OnClick();
+        return 0;
+    }
+
+    static int BattleHeadClick(ILuaState lua)
+    {
+        MBUIBattle.Instance.OnClick(lua.L_CheckInteger(1));
         return 0;
     }
 }

@@ -89,9 +89,7 @@ public class MBBuffMgr : Singleton<MBBuffMgr>
         int nType = 0;
         Vector3 vPos = Vector3.zero;
 
-        // With Range(0,100) and <= the drop chance is one point higher than mDropRate, for example
-        // 31 in 100 when it is 30.
-        if (nRate <= mDropRate)
+        if (nRate < mDropRate)
         {
             int nRateMax = 0;
             nRate = UnityEngine.Random.Range(0, 100);
@@ -148,7 +146,7 @@ public class MBBuffMgr : Singleton<MBBuffMgr>
         int nType = 0;
         Vector3 vPos = Vector3.zero;
 
-        if (nRate <= mDropRate1)
+        if (nRate < mDropRate1)
         {
             int nRateMax = 0;
             nRate = UnityEngine.Random.Range(0, 100);

@@ -78,6 +78,7 @@ public class MBBullet : MonoBehaviour
             nDamage = m_Skill.m_skillParam.damage;
         }
         target.AddDamage(nDamage);
+        m_Skill.OnHit(target);
     }
 
     public void End()

@@ -5,7 +5,7 @@ using MB;
 /// Damage of a hit. A ball's attack is its table attack plus the BattleSoldier bonus
 /// (Ballbase.attack); an ATTACK_BUFF status adds Power percent, a WEAK attacker loses Power
 /// percent. A weak-point hit does WEAK_TIMES the body damage. Field hazards take a share of the
-/// team's maximum HP.
+/// team's maximum HP; IGNORE_ALL takes none.
 /// </summary>
 public class MBDamageFormula
 {
@@ -39,7 +39,7 @@ public class MBDamageFormula
     public static int CalcDamage(DamageWall wall, Ballbase target)
     {
         int nDamage = MBGame.Instance().maxHp / 20;
-        return nDamage < 1 ? 1 : nDamage;
+        return Ignores(target) ? 0 : nDamage < 1 ? 1 : nDamage;
     }
 
     /// <summary>
@@ -48,7 +48,12 @@ public class MBDamageFormula
     public static int CalcDamage(LandMine mine, Ballbase target)
     {
         int nDamage = MBGame.Instance().maxHp / 10;
-        return nDamage < 1 ? 1 : nDamage;
+        return Ignores(target) ? 0 : nDamage < 1 ? 1 : nDamage;
+    }
+
+    static bool Ignores(Ballbase target)
+    {
+        return target.GetStatusModule().TestStatus(STATUS_TYPE.IGNORE_ALL);
     }
 
     /// <summary>

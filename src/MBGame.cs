@@ -28,6 +28,7 @@ public class MBGame : MonoBehaviour
         PlayerShot,
         MonsterSync,
         MonsterFire,
+        BuffSync,
         Ending,
         End,
     }
@@ -75,6 +76,8 @@ public class MBGame : MonoBehaviour
     float m_fFireEnd;
     // Monster HP at the start of the shot, for the turn log.
     Dictionary<MonsterBall, int> m_HpBefore = new Dictionary<MonsterBall, int>();
+    List<MBSkill> m_FiredSkills = new List<MBSkill>();
+    List<string> m_Buffs = new List<string>();
 
     public static MBGame Instance()
     {
@@ -144,6 +147,9 @@ public class MBGame : MonoBehaviour
         m_nCurPlayer = 0;
         m_bPlayed = new bool[PLAYER_NUM];
         TurnLog.Clear();
+        m_FiredSkills.Clear();
+        MBReplay.Instance.Clear(idMap);
+        GameServer.Receive = OnBattleMsg;
         if (!bMulti)
         {
             HtttpManager.Instance().idUser = soldiers[0].iduser;
@@ -152,16 +158,18 @@ public class MBGame : MonoBehaviour
         CreateWalls();
         MBBuffMgr buffMgr = Singleton<MBBuffMgr>.Instance;
         buffMgr.Clear();
+        buffMgr.SavePreBornBuf(false, 0, Vector3.zero);
         buffMgr.mDropRate = m_Map.dropRate;
         buffMgr.mDropRate1 = m_Map.dropRate1;
         for (int i = 0; i < buffMgr.vecBuffTypeRate.Length; ++i)
         {
-            buffMgr.vecBuffTypeRate[i] = i < m_Map.buffRate.Length ? m_Map.buffRate[i] : 0;
-            buffMgr.vecBuffTypeRate1[i] = i < m_Map.buffRate1.Length ? m_Map.buffRate1[i] : 0;
+            buffMgr.SetBuffRate((BUFF_TYPE)i, i < m_Map.buffRate.Length ? m_Map.buffRate[i] : 0);
+            buffMgr.SetBuffRate1((BUFF_TYPE)i, i < m_Map.buffRate1.Length ? m_Map.buffRate1[i] : 0);
         }
 
         MBUIBattle.Instance.Init();
         MBUIBattle.Open();
+        MBUIBattle.InitBossUI();
 
         GameObject prefab = WWWLoader.Instance().GetResource<GameObject>("atlas", "ball_player");
         maxHp = 0;
@@ -240,6 +248,7 @@ public class MBGame : MonoBehaviour
         IsWin = true;
         m_eState = eState.End;
         Log("WIN after " + m_nTurn + " turns");
+        SaveReplay();
     }
 
     public void Lose()
@@ -248,6 +257,13 @@ public class MBGame : MonoBehaviour
         IsWin = false;
         m_eState = eState.End;
         Log("LOSS after " + m_nTurn + " turns");
+        SaveReplay();
+    }
+
+    void SaveReplay()
+    {
+        MBReplay.Instance.SaveXml(idMap);
+        Log("replay saved to " + System.IO.Path.Combine(DataMgr.DataFolder, "replay" + idMap + ".xml"));
     }
 
     void Log(string line)
@@ -315,6 +331,7 @@ public class MBGame : MonoBehaviour
         MBUIBattle.ShowBossHp(boss != null);
         if (boss != null)
         {
+            MBUIBattle.PlayBossHp();
             MBUIBattle.SetBossHp(boss.hp, boss.maxHp);
             MBUIBattle.Instance.UpdateBossAttr();
         }
@@ -378,6 +395,9 @@ public class MBGame : MonoBehaviour
                 if (CurActivePlayer.HasBeenShot())
                 {
                     m_eState = eState.PlayerShot;
+                    MBUIBattle.EnableMenu(false);
+                    MBReplay.Instance.SaveReplayNode(idMap, new ReplayData(ReplayAction.Shoot, Round, m_nTurn, Mathf.RoundToInt(CurActivePlayer.GetArrowRotate()),
+                        MyGui.GetCtrl("go_battle" + (m_nCurPlayer + 1)).activeInHierarchy ? 1 : 0, CurActivePlayer.GetName()));
                 }
                 else if (m_bMulti)
                 {
@@ -386,6 +406,8 @@ public class MBGame : MonoBehaviour
                     {
                         CurActivePlayer.TimeOut();
                         Log("turn " + m_nTurn + ": player " + (m_nCurPlayer + 1) + " timed out");
+                        ResetSyncFlag();
+                        RollBuff();
                         StartMonsterTurn();
                     }
                 }
@@ -406,6 +428,12 @@ public class MBGame : MonoBehaviour
                 if (CurTime >= m_fFireEnd && !IsActionIng())
                 {
                     EndMonsterTurn();
+                }
+                break;
+            case eState.BuffSync:
+                if (Singleton<MBBuffMgr>.Instance.syncFlag)
+                {
+                    BeginPlayerTurn();
                 }
                 break;
         }
@@ -444,7 +472,9 @@ public class MBGame : MonoBehaviour
             CurActivePlayer.ToMyTrun(false);
         }
         m_bPlayed[m_nCurPlayer] = true;
+        m_Buffs = BuffList();
         Singleton<MBBuffMgr>.Instance.OnNewTurn(m_nTurn);
+        LogBuffs();
         m_HpBefore.Clear();
         for (int i = 0; i < m_Monsters.Count; ++i)
         {
@@ -456,6 +486,9 @@ public class MBGame : MonoBehaviour
             CurActivePlayer.SetMultiTimeStart();
         }
         m_eState = eState.PlayerTurn;
+        MBUIBattle.Instance.Update();
+        MBUIBattle.PlayMyHp();
+        MBUIBattle.Instance.UpdateAllName();
         Singleton<Rookie>.Instance.DoBattle();
     }
 
@@ -466,6 +499,8 @@ public class MBGame : MonoBehaviour
     void OnShotSettled()
     {
         CurActivePlayer.ResetCD();
+        MBUIBattle.EnableMenu(true);
+        MBUIBattle.Instance.HideChargedBar();
         int nHit = 0;
         int nDamage = 0;
         foreach (KeyValuePair<MonsterBall, int> pair in m_HpBefore)
@@ -479,7 +514,9 @@ public class MBGame : MonoBehaviour
         }
         Log("turn " + m_nTurn + ": player " + (m_nCurPlayer + 1) + " (" + CurActivePlayer.GetName() + ") angle "
             + Mathf.RoundToInt(CurActivePlayer.GetArrowRotate()) + ", monsters hit " + nHit + ", damage " + nDamage
-            + ", team hp " + hp + "/" + maxHp + ", monsters left " + GetLiveMonsterCount() + ", stage " + (Round + 1) + "/" + m_Map.stages.Count);
+            + ", team hp " + hp + "/" + maxHp + ", monsters left " + GetLiveMonsterCount() + ", stage " + (Round + 1) + "/" + m_Map.stages.Count
+            + ", off cd " + MyGui.GetLabel("Label_h_battle" + (CurActivePlayer.index + 1)).text + TakeSkillLog());
+        LogBuffs();
         if (GetLiveMonsterCount() == 0)
         {
             if (Round + 1 < m_Map.stages.Count)
@@ -522,6 +559,47 @@ public class MBGame : MonoBehaviour
         }
     }
 
+    List<string> BuffList()
+    {
+        ArrayList cols = new ArrayList();
+        Singleton<MBBuffMgr>.Instance.GetBufByRange(cols, Vector3.zero, 99f);
+        List<string> list = new List<string>();
+        foreach (Collider2D col in cols)
+        {
+            MBBuff buff = col.GetComponent<MBBuff>();
+            list.Add((BUFF_TYPE)buff.BuffType + " at (" + buff.CellPos.x + ", " + buff.CellPos.y + ")");
+        }
+        return list;
+    }
+
+    /// <summary>
+    /// Logs the buffs spawned, upgraded (a new type at the same cell) and picked up since m_Buffs.
+    /// </summary>
+    void LogBuffs()
+    {
+        List<string> now = BuffList();
+        foreach (string s in m_Buffs)
+        {
+            if (!now.Exists(n => Cell(n) == Cell(s)))
+            {
+                Log("turn " + m_nTurn + ": buff " + s + " picked up by player " + (m_nCurPlayer + 1));
+            }
+        }
+        foreach (string s in now)
+        {
+            if (!m_Buffs.Contains(s))
+            {
+                Log("turn " + m_nTurn + ": buff " + s + (m_Buffs.Exists(b => Cell(b) == Cell(s)) ? " upgraded" : " spawned"));
+            }
+        }
+        m_Buffs = now;
+    }
+
+    static string Cell(string buff)
+    {
+        return buff.Substring(buff.IndexOf(" at"));
+    }
+
     /// <summary>
     /// The monsters' turn begins with the random angles of the skills due now (in multiplayer they
     /// come back from the server before the monsters fire).
@@ -547,7 +625,7 @@ public class MBGame : MonoBehaviour
         }
         for (int i = 0; i < m_Monsters.Count; ++i)
         {
-            if (!m_Monsters[i].GetSkillModule().IsMonsterSynced())
+            if (!m_Monsters[i].IsDead() && !m_Monsters[i].GetSkillModule().IsMonsterSynced())
             {
                 return false;
             }
@@ -584,9 +662,10 @@ public class MBGame : MonoBehaviour
                 ++nFired;
             }
             monster.GetSkillModule().MonsterCoolDown();
+            monster.GetStatusModule().OnRoundEnd();
             monster.Active = false;
         }
-        Log("turn " + m_nTurn + ": monsters attack (" + nFired + " fired), team hp " + hp + "/" + maxHp);
+        Log("turn " + m_nTurn + ": monsters attack (" + nFired + " fired), team hp " + hp + "/" + maxHp + TakeSkillLog());
         if (hp <= 0)
         {
             Lose();
@@ -598,7 +677,11 @@ public class MBGame : MonoBehaviour
     void NextPlayer()
     {
         m_nCurPlayer = (m_nCurPlayer + 1) % m_Players.Count;
-        BeginPlayerTurn();
+        m_eState = eState.BuffSync;
+        if (Singleton<MBBuffMgr>.Instance.syncFlag)
+        {
+            BeginPlayerTurn();
+        }
     }
 
     int GetLiveMonsterCount()
@@ -637,6 +720,28 @@ public class MBGame : MonoBehaviour
         return false;
     }
 
+    public void OnSkillFire(MBSkill skill)
+    {
+        if (!m_FiredSkills.Contains(skill))
+        {
+            m_FiredSkills.Add(skill);
+        }
+    }
+
+    /// <summary>
+    /// ", skills: name>hits; ..." for the skills fired since the last turn line.
+    /// </summary>
+    string TakeSkillLog()
+    {
+        string text = string.Empty;
+        for (int i = 0; i < m_FiredSkills.Count; ++i)
+        {
+            text += (i == 0 ? ", skills: " : "; ") + m_FiredSkills[i].TakeLogText();
+        }
+        m_FiredSkills.Clear();
+        return text;
+    }
+
     public void ResetSyncFlag()
     {
         for (int i = 0; i < m_Monsters.Count; ++i)
@@ -648,6 +753,33 @@ public class MBGame : MonoBehaviour
     #endregion
 
     #region Multiplayer messages back from the server
+    /// <summary>
+    /// A battle message the server relays to the room (msg.MsgBattle) goes to its handler below.
+    /// </summary>
+    void OnBattleMsg(object o)
+    {
+        msg.MsgBattle m = (msg.MsgBattle)o;
+        List<int> p = m.listParam;
+        switch (m.eSubType)
+        {
+            case MSG_BATTLE_SUB_TYPE.ROTATE:
+                OnPlayerRotate(m.idUser, (ushort)p[0]);
+                break;
+            case MSG_BATTLE_SUB_TYPE.SHOOT:
+                OnPlayerShoot(m.idUser, (ushort)p[0], p[1] != 0, m.fCharged);
+                break;
+            case MSG_BATTLE_SUB_TYPE.UNDRAG:
+                OnPlayerUndrag(m.idUser);
+                break;
+            case MSG_BATTLE_SUB_TYPE.BUFF:
+                OnBuffBorn(p[0] != 0, p[1], (ushort)p[2], (ushort)p[3]);
+                break;
+            case MSG_BATTLE_SUB_TYPE.SYNC:
+                OnMonsterSkillParam(p[0], p[1], p.GetRange(2, p.Count - 2).ToArray());
+                break;
+        }
+    }
+
     /// <summary>
     /// The active player's aim, sent while aiming (PlayerBall ignores its own).
     /// </summary>
@@ -917,6 +1049,11 @@ public class MBGame : MonoBehaviour
         for (int i = 0; i < m_Dynamics.Count; ++i)
         {
             DynamicObjBase dyn = m_Dynamics[i];
+            // A ball a black hole has pulled to its centre leaves it on its next shot.
+            if (dyn is MBBlackHole && dyn.CellPos == origin)
+            {
+                continue;
+            }
             MBMap.CircleCast(list, origin, radius, direction, distance, dyn.CellPos, dyn.cellRadius, dyn.myCollider, dyn.myTrans);
         }
         return list;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Xml.Linq;
 
 namespace MB
 {
@@ -26,7 +27,7 @@ public class ReplayData
 };
 
 /// <summary>
-/// All members are empty, so nothing is recorded.
+/// Each map's recorded steps; SaveXml writes a map's as XML to the user's data folder.
 /// </summary>
 class MBReplay : Singleton<MBReplay>
 {
@@ -34,18 +35,30 @@ class MBReplay : Singleton<MBReplay>
 
 	public void SaveReplayNode(int idMap, ReplayData node)
 	{
+		if (!mReplays.ContainsKey(idMap))
+			mReplays[idMap] = new ArrayList();
+		mReplays[idMap].Add(node);
 	}
 
 	public void SaveXml(int idMap)
 	{
+		XElement xml = new XElement("replay");
+		foreach (ReplayData node in mReplays.ContainsKey(idMap) ? mReplays[idMap] : new ArrayList())
+			xml.Add(new XElement("node", new XAttribute("nRound", node.nRound), new XAttribute("nSubRound", node.nSubRound),
+				new XAttribute("eActionType", node.eActionType), new XAttribute("nData1", node.nData1),
+				new XAttribute("nData2", node.nData2), new XAttribute("strData1", node.strData1)));
+		System.IO.Directory.CreateDirectory(DataMgr.DataFolder);
+		xml.Save(System.IO.Path.Combine(DataMgr.DataFolder, "replay" + idMap + ".xml"));
 	}
 
 	public void Clear(int idMap)
 	{
+		mReplays.Remove(idMap);
 	}
 
 	public void Clear()
 	{
+		mReplays.Clear();
 	}
 }
 }

@@ -30,6 +30,8 @@ namespace MB
         int m_nBeginStage;
         MBSkill m_Next;
         List<MBBullet> m_Bullets = new List<MBBullet>();
+        // Names of what the skill hit (or revived) since the turn line last read them.
+        List<string> m_Hits = new List<string>();
 
         protected Vector3 PosEmit
         {
@@ -136,7 +138,7 @@ namespace MB
 
         /// <summary>
         /// Fires the skill; its status (skill table "status", a status table id) goes onto the
-        /// owner.
+        /// owner. The turn line lists it with what it hits.
         /// </summary>
         public void Fire(float fTime)
         {
@@ -146,7 +148,34 @@ namespace MB
             {
                 MBStatusModule.AttachStatus(m_Owner, m_skillParam.status);
             }
+            MBGame.Instance().OnSkillFire(this);
+            System.Collections.ArrayList dead = MBGame.Instance().GetAllCanBeReviveMonsters();
             Execute();
+            foreach (Ballbase ball in dead)
+            {
+                if (!ball.IsDead())
+                {
+                    OnHit(ball);
+                }
+            }
+        }
+
+        public void OnHit(Ballbase target)
+        {
+            if (!m_Hits.Contains(target.CfgData.typeData.name))
+            {
+                m_Hits.Add(target.CfgData.typeData.name);
+            }
+        }
+
+        /// <summary>
+        /// "name>hit,hit" ("-" for none) for the turn line; the hits start again.
+        /// </summary>
+        public string TakeLogText()
+        {
+            string text = m_skillParam.name + ">" + (m_Hits.Count > 0 ? string.Join(",", m_Hits) : "-");
+            m_Hits.Clear();
+            return text;
         }
 
         public float GetFireTime()
@@ -179,7 +208,8 @@ namespace MB
         /// An offensive skill stage. BEGIN comes twice in a shot with the skill armed: from
         /// PlayerBall.BeginFight, which starts the cut-in (PlayerBall.PlayOffensiveSkill) while the
         /// ball waits, and from the cut-in's end, which launches the ball. The skill fires when the
-        /// stage is its own trigger.
+        /// stage is its own trigger; FIRSTHIT_MONSTER_STOP fires at the first monster met and stops
+        /// the ball there.
         /// </summary>
         public void Execute(OffExecuteType type)
         {
@@ -199,7 +229,12 @@ namespace MB
                 player.Shoot();
                 player.CalcWakeUpTrigger();
             }
-            if (type == m_skillParam.eOffType)
+            bool bStop = m_skillParam.eOffType == OffExecuteType.FIRSTHIT_MONSTER_STOP && type == OffExecuteType.FIRSTMEET_MONSTER;
+            if (bStop)
+            {
+                m_Owner.velocity = Vector3.zero;
+            }
+            if (type == m_skillParam.eOffType || bStop)
             {
                 Fire(MBGame.CurTime);
             }

@@ -3,11 +3,12 @@ using System.Collections.Generic;
 namespace msg
 {
     /// <summary>
-    /// A battle message sent to the room: its sub type, the command of a sync message and its
-    /// parameters in the order they were given.
+    /// A battle message sent to the room: its sender, its sub type, the command of a sync message
+    /// and its parameters in the order they were given.
     /// </summary>
     public class MsgBattle
     {
+        public long idUser;
         public MSG_BATTLE_SUB_TYPE eSubType;
         public int nCmd;
         public List<int> listParam = new List<int>();
@@ -55,7 +56,8 @@ namespace msg
 
         public void SendMsg()
         {
-            // To be joined to the server stand-in, which relays the message back to the room.
+            idUser = HtttpManager.Instance().idUser;
+            GameServer.Send(this);
         }
     }
 }

@@ -13,8 +13,8 @@ namespace UnityEngine
         internal static float s_deltaTime;
         internal static int s_frameCount;
 
-        // One frame: advance time and input, Start/Update every live active enabled MonoBehaviour in creation
-        // order, then resume the due coroutines.
+        // One frame: advance time and input, relay the game server's messages, Start/Update every live active
+        // enabled MonoBehaviour in creation order, then resume the due coroutines.
         public static void Tick(float deltaTime)
         {
             s_frameCount++;
@@ -22,6 +22,7 @@ namespace UnityEngine
             s_time += deltaTime;
             s_realtime += deltaTime;
             Input.NewFrame();
+            GameServer.Relay();
             foreach (MonoBehaviour mb in s_behaviours.ToArray())
             {
                 if (!Runs(mb)) continue;
@@ -61,6 +62,7 @@ namespace UnityEngine
             Screen.SetResolution(0, 0, false);
             Resources.ClearCache();
             UICamera.currentCamera = null;
+            GameServer.Reset();
         }
 
         static bool Runs(MonoBehaviour mb) => !mb.m_destroyed && mb.m_enabled && mb.m_gameObject.activeInHierarchy;
@@ -136,6 +138,9 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random s_random = new System.Random();
+
+        // Unity 4's seed: setting it restarts the sequence (tests use it to repeat a battle).
+        public static int seed { set { s_random = new System.Random(value); } }
 
         // min inclusive, max exclusive (min when they are equal).
         public static int Range(int min, int max)

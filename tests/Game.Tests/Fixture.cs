@@ -1,4 +1,5 @@
 using System.IO;
+using UnityEngine;
 
 /// <summary>
 /// The tests' one fixture: a fresh user data folder, the scene as the start makes it, and a battle.
@@ -15,6 +16,7 @@ public static class Fixture
         }
         DataMgr.DataFolder = s_folder;
         DataMgr.Instance().Load();
+        Random.seed = 1;
         MBGame game = BattleHost.CreateScene(1);
         if (idTypes.Length == 0)
         {

@@ -1,0 +1,160 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class BuffStatusTests
+{
+    static MBBuffMgr Mgr { get { return Singleton<MBBuffMgr>.Instance; } }
+
+    static List<MBBuff> Buffs()
+    {
+        ArrayList cols = new ArrayList();
+        Mgr.GetBufByRange(cols, Vector3.zero, 99f);
+        List<MBBuff> list = new List<MBBuff>();
+        foreach (Collider2D col in cols)
+        {
+            list.Add(col.GetComponent<MBBuff>());
+        }
+        return list;
+    }
+
+    static void Shoot(MBGame game)
+    {
+        BattleHost.Drag(game.CurActivePlayer, 270, 6);
+        for (int i = 0; i < 3000 && !game.IsOver && !game.IsWaitingForShot(); ++i)
+        {
+            BattleHost.Frames(1);
+        }
+    }
+
+    static PlayerBall Pick(MBGame game, int eType)
+    {
+        Mgr.Clear();
+        Mgr.CreateBuff(eType, new Vector3(5, 7, 0));
+        PlayerBall picker = (PlayerBall)game.GetPlayerByIndex(0);
+        picker.velocity = new Vector3(10, 0, 0);
+        Mgr.OnSimulateCollisionEnter2D(picker, Buffs()[0].gameObject);
+        return picker;
+    }
+
+    [Fact]
+    public void DropRateZeroNeverSpawnsAndHundredSpawnsAtTheRolledCell()
+    {
+        MBGame game = Fixture.Start(2);
+        for (int i = 0; i < 11; ++i)
+        {
+            Mgr.SetBuffRate((BUFF_TYPE)i, i == 5 ? 100 : 0);
+        }
+        Mgr.mDropRate = 0;
+        for (int i = 0; i < 500; ++i)
+        {
+            Mgr.PreBornBuf();
+            Mgr.OnNewTurn(0);
+        }
+        Assert.False(Mgr.HasBuff());
+        Mgr.mDropRate = 100;
+        Shoot(game);
+        MBBuff buff = Buffs()[0];
+        Assert.Equal(5, buff.BuffType);
+        Assert.InRange(buff.CellPos.x, 0, 10);
+        Assert.InRange(buff.CellPos.y, 0, 14);
+        Assert.Equal(Mathf.RoundToInt(buff.CellPos.x * 10), buff.CellPos.x * 10, 3);
+    }
+
+    [Fact]
+    public void NormalSpeedBuffBecomesBigAfterThreeTurns()
+    {
+        Fixture.Start(2);
+        Mgr.Clear();
+        Mgr.CreateBuff(5, new Vector3(5, 7, 0));
+        Mgr.OnNewTurn(1);
+        Mgr.OnNewTurn(2);
+        Assert.Equal(5, Buffs()[0].BuffType);
+        Mgr.OnNewTurn(3);
+        Assert.Equal(6, Buffs()[0].BuffType);
+        Assert.Equal(new Vector3(5, 7, 0), Buffs()[0].CellPos);
+    }
+
+    [Fact]
+    public void BigSpeedBuffGivesPickerTwoRoundsOthersOneAndPushesAtOnce()
+    {
+        MBGame game = Fixture.Start(2);
+        PlayerBall picker = Pick(game, 6);
+        Assert.Equal(2, picker.GetStatusModule().GetStatus(STATUS_TYPE.SPEED).Round);
+        Assert.Equal(10 + picker.speed / 2 + 15, picker.velocity.x, 3);
+        for (int i = 1; i < 4; ++i)
+        {
+            Assert.Equal(1, game.GetPlayerByIndex(i).GetStatusModule().GetStatus(STATUS_TYPE.SPEED).Round);
+        }
+    }
+
+    [Fact]
+    public void BigTimeBuffMovesEveryCooldownThreeTurnsEarlier()
+    {
+        MBGame game = Fixture.Start(2);
+        for (int i = 0; i < 4; ++i)
+        {
+            ((PlayerBall)game.GetPlayerByIndex(i)).SetNextTurn(5);
+        }
+        Pick(game, 8);
+        for (int i = 0; i < 4; ++i)
+        {
+            Assert.Equal("2", MyGui.GetLabel("Label_h_battle" + (i + 1)).text);
+        }
+    }
+
+    [Fact]
+    public void NewStageClearsTheBuffs()
+    {
+        MBGame game = Fixture.Start(2);
+        Mgr.mDropRate = 0;
+        Mgr.CreateBuff(5, new Vector3(50, 50, 0));
+        foreach (MonsterBall monster in game.GetMonsters())
+        {
+            monster.AddDamage(monster.hp);
+        }
+        Shoot(game);
+        Assert.Equal(1, game.Round);
+        Assert.False(Mgr.HasBuff());
+    }
+
+    [Fact]
+    public void StatusChainAttachesEachLink()
+    {
+        Ballbase ball = Fixture.Start(2).GetPlayerByIndex(1);
+        MBStatus last = MBStatusModule.AttachStatus(ball, 1);
+        Assert.True(ball.GetStatusModule().TestStatus(STATUS_TYPE.SPEED));
+        Assert.Equal(STATUS_TYPE.ATTACK_BUFF, last.IDStatus);
+    }
+
+    [Fact]
+    public void StatusExpiresAfterItsRounds()
+    {
+        Ballbase ball = Fixture.Start(2).GetPlayerByIndex(1);
+        MBStatusModule.AttachStatus(ball, STATUS_TYPE.ATTACK_BUFF, 50, 2, null, null);
+        ball.GetStatusModule().OnRoundEnd();
+        Assert.True(ball.GetStatusModule().TestStatus(STATUS_TYPE.ATTACK_BUFF));
+        ball.GetStatusModule().OnRoundEnd();
+        Assert.False(ball.GetStatusModule().HasStatus(STATUS_TYPE.ATTACK_BUFF));
+    }
+
+    [Fact]
+    public void SameStatusTwiceAndFaintWhileInvincibleAreRefused()
+    {
+        Ballbase ball = Fixture.Start(2).GetPlayerByIndex(1);
+        Assert.NotNull(MBStatusModule.AttachStatus(ball, STATUS_TYPE.INVINCIBLE, 0, 2, null, null));
+        Assert.Null(MBStatusModule.AttachStatus(ball, STATUS_TYPE.INVINCIBLE, 0, 2, null, null));
+        Assert.Null(MBStatusModule.AttachStatus(ball, STATUS_TYPE.MAKE_FAINT, 0, 2, null, null));
+    }
+
+    [Fact]
+    public void AttackBuffRaisesTheDamage()
+    {
+        MBGame game = Fixture.Start(2);
+        Ballbase ball = game.GetPlayerByIndex(1);
+        MonsterBall monster = game.GetMonsters()[0];
+        MBStatusModule.AttachStatus(ball, STATUS_TYPE.ATTACK_BUFF, 50, 2, null, null);
+        Assert.Equal(Mathf.FloorToInt(ball.attack * 1.5f), MBDamageFormula.CalcDamage(ball, monster));
+    }
+}
