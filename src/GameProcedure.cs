@@ -1,5 +1,5 @@
 /// <summary>
-/// The game's entry points the battle calls: table data and sound.
+/// The game's entry points the battle calls: table data, and PlaySound, a plain stand-in for the sound device (nothing plays).
 /// </summary>
 public class GameProcedure
 {
