@@ -121,11 +121,6 @@ public class Ballbase : MonoBehaviour
         get { return myTrans.position; }
     }
 
-    public PlayState State
-    {
-        get { return mState; }
-    }
-
     public MBStatusModule GetStatusModule()
     {
         return mStatusModule;
@@ -282,7 +277,7 @@ public class Ballbase : MonoBehaviour
         {
             return;
         }
-        if (mStatusModule.TestStatus(STATUS_TYPE.IGNORE_ALL) || mStatusModule.TestStatus(STATUS_TYPE.INVINCIBLE))
+        if (mStatusModule.TestStatus(STATUS_TYPE.IGNORE_ALL))
         {
             return;
         }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UniLua;
+using UnityEngine;
 
 /// <summary>
 /// The game's one Lua state: the base libraries, the DataMgr library, the C# functions the UI's Lua
@@ -9,6 +11,7 @@ using UniLua;
 public class LuaSystem
 {
     static LuaSystem s_Instance;
+    static Dictionary<string, GameObject> s_Windows = new Dictionary<string, GameObject>();
     ILuaState m_Lua;
 
     public static LuaSystem Instance()
@@ -35,6 +38,7 @@ public class LuaSystem
         // The OK of the tutorial picture (window_guide) and the tap on the typed help (window_guiderole).
         RegisterFunction("RookieOK", l => { UIImgRookie.Instance.OnOK(); return 0; });
         RegisterFunction("RookieHelpClick", l => { UIRookieHelp.OnClick(); return 0; });
+        RegisterFunction("ShowWindow", ShowWindow);
 
         string[] files = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "res", "lua"), "*.lua");
         Array.Sort(files, StringComparer.Ordinal);
@@ -78,6 +82,27 @@ public class LuaSystem
     static int GuideClick(ILuaState lua)
     {
         Rookie.OnClick();
+        return 0;
+    }
+
+    /// <summary>
+    /// ShowWindow(name, text) opens the window res/atlas/name under the front anchor with its label
+    /// showing text; ShowWindow(name) hides it.
+    /// </summary>
+    static int ShowWindow(ILuaState lua)
+    {
+        string name = lua.L_CheckString(1);
+        GameObject wnd;
+        if (!s_Windows.TryGetValue(name, out wnd) || !wnd)
+        {
+            wnd = NGUITools.AddChild(MyGui.GetAnchor("Front_NormalCenter"), WWWLoader.Instance().GetResource<GameObject>("atlas", name));
+            s_Windows[name] = wnd;
+        }
+        wnd.SetActive(lua.GetTop() > 1);
+        if (lua.GetTop() > 1)
+        {
+            wnd.GetComponentInChildren<UILabel>().text = lua.L_CheckString(2);
+        }
         return 0;
     }
 

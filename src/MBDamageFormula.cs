@@ -3,8 +3,7 @@ using MB;
 
 /// <summary>
 /// Damage of a hit. A ball's attack is its table attack plus the BattleSoldier bonus
-/// (Ballbase.attack); an ATTACK_BUFF status adds Power percent, a WEAK attacker loses Power
-/// percent. A weak-point hit does WEAK_TIMES the body damage. Field hazards take a share of the
+/// (Ballbase.attack); an ATTACK_BUFF status adds Power percent. A weak-point hit does WEAK_TIMES the body damage. Field hazards take a share of the
 /// team's maximum HP; IGNORE_ALL takes none.
 /// </summary>
 public class MBDamageFormula
@@ -18,11 +17,6 @@ public class MBDamageFormula
         if (buff != null)
         {
             damage += damage * buff.Power / 100.0f;
-        }
-        MBStatus weak = attacker.GetStatusModule().GetStatus(STATUS_TYPE.WEAK);
-        if (weak != null)
-        {
-            damage -= damage * weak.Power / 100.0f;
         }
         int nDamage = Mathf.FloorToInt(damage);
         return nDamage < 1 ? 1 : nDamage;

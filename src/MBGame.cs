@@ -609,7 +609,7 @@ public class MBGame : MonoBehaviour
         isPlayerTurn = false;
         for (int i = 0; i < m_Monsters.Count; ++i)
         {
-            if (!m_Monsters[i].IsDead())
+            if (!m_Monsters[i].IsDead() && m_Monsters[i].GetSkillModule().IsNeedToSync())
             {
                 m_Monsters[i].GetSkillModule().PreBorn();
             }
@@ -873,11 +873,6 @@ public class MBGame : MonoBehaviour
     public List<DynamicObjBase> GetDynamicObjs()
     {
         return m_Dynamics;
-    }
-
-    public List<DamageWall> GetDamageWalls()
-    {
-        return m_DamageWalls;
     }
 
     /// <summary>

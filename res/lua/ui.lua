@@ -5,17 +5,16 @@
 function CheckLoadLua(name)
 end
 
--- The battle attribute window: a long press on a hero's head shows that ball's attributes, the
--- release closes them. The window is not rebuilt, so the attributes are printed.
+-- The battle attribute window: a long press on a hero's head shows that ball's name and
+-- attributes, the release hides it.
 CUIBattleAttr = {}
 
 function CUIBattleAttr:OnHeadLook(idType)
     local id = math.floor(idType / 1000)
-    self.idType = idType
-    print(DataMgr.GetData("ball", id, "name") .. "  hp " .. DataMgr.GetData("ball", id, "hp")
+    ShowWindow("window_battleattribute", DataMgr.GetData("ball", id, "name") .. "  hp " .. DataMgr.GetData("ball", id, "hp")
         .. "  attack " .. DataMgr.GetData("ball", id, "attack") .. "  speed " .. DataMgr.GetData("ball", id, "speed"))
 end
 
 function CUIBattleAttr:OnHeadLookClose(idType)
-    self.idType = nil
+    ShowWindow("window_battleattribute")
 end

@@ -4,9 +4,7 @@ using UnityEngine;
 
 public class UITweener : MonoBehaviour
 {
-    public enum Style { Once, Loop, PingPong }
 
-    public Style style = Style.Once;
     public float duration = 1f;
     public float delay;
     public int tweenGroup;
@@ -46,20 +44,7 @@ public class UITweener : MonoBehaviour
         float perDelta = duration > 0f ? Mathf.Abs(mAmountPerDelta) / duration * Mathf.Sign(mAmountPerDelta) : 1000f * Mathf.Sign(mAmountPerDelta);
         mFactor += perDelta * Time.deltaTime;
         bool finished = false;
-        if (style == Style.Loop)
-        {
-            if (mFactor > 1f) mFactor -= Mathf.Floor(mFactor);
-            else if (mFactor < 0f) mFactor += 1f - Mathf.Ceil(mFactor);
-        }
-        else if (style == Style.PingPong)
-        {
-            if (mFactor > 1f || mFactor < 0f)
-            {
-                mFactor = mFactor > 1f ? 2f - mFactor : -mFactor;
-                mAmountPerDelta = -mAmountPerDelta;
-            }
-        }
-        else if (mFactor >= 1f || mFactor <= 0f)
+        if (mFactor >= 1f || mFactor <= 0f)
         {
             mFactor = Mathf.Clamp01(mFactor);
             finished = true;

@@ -42,8 +42,16 @@ public class UISlider : MonoBehaviour
 {
     [SerializeField] float mValue = 1f;
     public float value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
-    // Game addition: animates the bar's background to progress; here the value goes there at once.
-    public void PlayAnimateBg(float progress) { value = progress; }
+    float mTarget = -1f;
+    // Game addition: the bar moves to progress, two whole bars a second.
+    public void PlayAnimateBg(float progress) { mTarget = Mathf.Clamp01(progress); }
+    void Update()
+    {
+        if (mTarget < 0f) return;
+        float step = 2f * Time.deltaTime;
+        value = Mathf.Abs(mTarget - mValue) <= step ? mTarget : mValue + Mathf.Sign(mTarget - mValue) * step;
+        if (mValue == mTarget) mTarget = -1f;
+    }
 }
 
 public class UIButton : MonoBehaviour { public bool isEnabled = true; }

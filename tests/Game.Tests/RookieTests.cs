@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -121,14 +120,10 @@ public class RookieTests
     {
         Fixture.Start(2);
         GameObject head = Ctrl("head_battle1");
-        TextWriter console = System.Console.Out;
-        StringWriter output = new StringWriter();
-        System.Console.SetOut(output);
         NGUITools.LongPress(head);
-        System.Console.SetOut(console);
-        Assert.Contains("Knight", output.ToString());
-        LuaSystem.Instance().DoString("assert(CUIBattleAttr.idType == 1001)");
+        UILabel attr = GameObject.Find("window_battleattribute(Clone)").GetComponentInChildren<UILabel>();
+        Assert.StartsWith("Knight  hp", attr.text);
         NGUITools.Press(head, false);
-        LuaSystem.Instance().DoString("assert(CUIBattleAttr.idType == nil)");
+        Assert.False(attr.gameObject.activeInHierarchy);
     }
 }
