@@ -268,7 +268,7 @@ public class Ballbase : MonoBehaviour
     }
 
     /// <summary>
-    /// IGNORE_ALL and INVINCIBLE take no damage. A monster at 0 HP dies: it is hidden and stays in
+    /// IGNORE_ALL takes no damage. A monster at 0 HP dies: it is hidden and stays in
     /// its stage, where a Revive skill can bring it back.
     /// </summary>
     public void AddDamage(int damage)

@@ -17,10 +17,6 @@ public class MBBuff : MonoBehaviour
     public Collider2D myCollider;
     public Transform myTrans;
 
-    public MBBuff()
-    {
-    }
-
     public int BuffType
     {
         get { return meType; }

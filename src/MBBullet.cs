@@ -5,8 +5,8 @@ using MB;
 /// <summary>
 /// A bullet of a skill: it moves in cells at its speed, spins at its angular speed, and hits the
 /// other side (a player's bullet the live monsters, a monster's bullet the team) through
-/// MBDamageFormula. A plain bullet ends at its first
-/// hit, a through bullet goes on; every bullet ends off the field or after LIFE seconds.
+/// MBDamageFormula. A plain bullet ends at its first hit, a through bullet goes on; every bullet
+/// ends off the field or after LIFE seconds.
 /// </summary>
 public class MBBullet : MonoBehaviour
 {

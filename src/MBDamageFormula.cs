@@ -3,8 +3,8 @@ using MB;
 
 /// <summary>
 /// Damage of a hit. A ball's attack is its table attack plus the BattleSoldier bonus
-/// (Ballbase.attack); an ATTACK_BUFF status adds Power percent. A weak-point hit does WEAK_TIMES the body damage. Field hazards take a share of the
-/// team's maximum HP; IGNORE_ALL takes none.
+/// (Ballbase.attack); an ATTACK_BUFF status adds Power percent. A weak-point hit does WEAK_TIMES
+/// the body damage. Field hazards take a share of the team's maximum HP; IGNORE_ALL takes none.
 /// </summary>
 public class MBDamageFormula
 {

@@ -33,7 +33,7 @@ public class MBGame : MonoBehaviour
         End,
     }
 
-    public const int PLAYER_NUM = 4;
+    const int PLAYER_NUM = 4;
     // Ball types (ball id * 1000 + level) when StartBattle is given none.
     static readonly int[] DEFAULT_BALLS = { 1001, 2001, 3001, 4001 };
 
@@ -54,7 +54,6 @@ public class MBGame : MonoBehaviour
     public PlayerBall CurActivePlayer;
     public bool IsOver;
     public bool IsWin;
-    public List<string> TurnLog = new List<string>();
     public event System.Action<string> OnTurnLog;
 
     int m_hp;
@@ -116,18 +115,17 @@ public class MBGame : MonoBehaviour
     }
 
     #region Start and end
-    public void StartBattle(int idMap, List<msg.BattleSoldier> soldiers, bool bMulti)
-    {
-        StartBattle(idMap, soldiers, bMulti, DEFAULT_BALLS);
-    }
-
     /// <summary>
     /// Starts a battle on map idMap with the ball types idTypes (one per player, id * 1000 +
-    /// level). Single player: the four balls are the first soldier's. Multiplayer: ball i is
-    /// soldier i's.
+    /// level; DEFAULT_BALLS when none). Single player: the four balls are the first soldier's.
+    /// Multiplayer: ball i is soldier i's.
     /// </summary>
-    public void StartBattle(int idMap, List<msg.BattleSoldier> soldiers, bool bMulti, int[] idTypes)
+    public void StartBattle(int idMap, List<msg.BattleSoldier> soldiers, bool bMulti, int[] idTypes = null)
     {
+        if (idTypes == null)
+        {
+            idTypes = DEFAULT_BALLS;
+        }
         EndBattle();
         this.idMap = idMap;
         m_bMulti = bMulti;
@@ -146,7 +144,6 @@ public class MBGame : MonoBehaviour
         m_nTurn = 0;
         m_nCurPlayer = 0;
         m_bPlayed = new bool[PLAYER_NUM];
-        TurnLog.Clear();
         m_FiredSkills.Clear();
         MBReplay.Instance.Clear(idMap);
         GameServer.Receive = OnBattleMsg;
@@ -229,11 +226,6 @@ public class MBGame : MonoBehaviour
         s_bPaused = false;
     }
 
-    public static bool IsPaused()
-    {
-        return s_bPaused;
-    }
-
     /// <summary>
     /// True while the active player may aim and shoot.
     /// </summary>
@@ -268,7 +260,6 @@ public class MBGame : MonoBehaviour
 
     void Log(string line)
     {
-        TurnLog.Add(line);
         if (OnTurnLog != null)
         {
             OnTurnLog(line);
@@ -783,7 +774,7 @@ public class MBGame : MonoBehaviour
     /// <summary>
     /// The active player's aim, sent while aiming (PlayerBall ignores its own).
     /// </summary>
-    public void OnPlayerRotate(long idUser, ushort rotateZ)
+    void OnPlayerRotate(long idUser, ushort rotateZ)
     {
         if (CurActivePlayer != null && CurActivePlayer.idUser == idUser)
         {
@@ -791,7 +782,7 @@ public class MBGame : MonoBehaviour
         }
     }
 
-    public void OnPlayerShoot(long idUser, ushort rotateZ, bool bOffSkill, float fCharged)
+    void OnPlayerShoot(long idUser, ushort rotateZ, bool bOffSkill, float fCharged)
     {
         if (CurActivePlayer != null && CurActivePlayer.idUser == idUser)
         {
@@ -800,7 +791,7 @@ public class MBGame : MonoBehaviour
         }
     }
 
-    public void OnPlayerUndrag(long idUser)
+    void OnPlayerUndrag(long idUser)
     {
         if (CurActivePlayer != null && CurActivePlayer.idUser == idUser)
         {
@@ -809,12 +800,12 @@ public class MBGame : MonoBehaviour
         }
     }
 
-    public void OnBuffBorn(bool bBorn, int type, ushort x, ushort y)
+    void OnBuffBorn(bool bBorn, int type, ushort x, ushort y)
     {
         Singleton<MBBuffMgr>.Instance.SavePreBornBuf(bBorn, type, new Vector3(x, y, 0));
     }
 
-    public void OnMonsterSkillParam(int idMonster, int index, int[] param)
+    void OnMonsterSkillParam(int idMonster, int index, int[] param)
     {
         for (int i = 0; i < m_Monsters.Count; ++i)
         {

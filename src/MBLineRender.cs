@@ -29,14 +29,4 @@ public class MBLineRender
     {
         m_bShow = bShow;
     }
-
-    public Vector3 GetPos(int i)
-    {
-        return m_Pos[i];
-    }
-
-    public bool IsShown()
-    {
-        return m_bShow;
-    }
 }

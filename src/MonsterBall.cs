@@ -26,7 +26,6 @@ public class MonsterBall : Ballbase
         CellPos = cellPos;
         // The boss bar reads the attribute through CfgData, as for a player ball.
         CfgData = new BallCfgData();
-        CfgData.idType = idMonster;
         CfgData.typeData = new BallTypeData();
         CfgData.typeData.name = mCfg.name;
         CfgData.typeData.attrType = mCfg.attrType;

@@ -72,12 +72,12 @@ public static class MyGui
 
     public static void SetSprite(UISprite sprite, string atlas, string spriteName)
     {
-        sprite.spriteName = spriteName;
+        NGUITools.SetSprite(sprite, atlas, spriteName);
     }
 
     public static void SetSpriteEx(UISprite sprite, string bundle, string atlas, string spriteName)
     {
-        sprite.spriteName = spriteName;
+        NGUITools.SetSprite(sprite, atlas, spriteName);
     }
 
     public static void LoadAtlasTex(string name)

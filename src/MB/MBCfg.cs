@@ -8,7 +8,6 @@ using UnityEngine;
 /// </summary>
 public class SkillParam
 {
-    public int id;
     public string name;
     public string type;
     public string atlas;
@@ -53,11 +52,8 @@ public class BallMapKey
 /// </summary>
 public class BallTypeData
 {
-    public int id;
     public string name;
-    public string iconAtlas;
     public string icon;
-    public int baseType;
     public int bouncetype;
     public string strBall;
     public string strBig;
@@ -72,12 +68,10 @@ public class BallTypeData
 }
 
 /// <summary>
-/// A ball of one level: idType is id * 1000 + level.
+/// A ball type (idType = ball id * 1000 + level) as its battle reads it.
 /// </summary>
 public class BallCfgData
 {
-    public int idType;
-    public int level;
     public BallTypeData typeData;
 
     public int GetAttrType()
@@ -88,7 +82,6 @@ public class BallCfgData
 
 public class MonsterCfg
 {
-    public int id;
     public string name;
     public int hp;
     public int attack;
@@ -114,9 +107,6 @@ public class MapObj
 
 public class MapCfg
 {
-    public int id;
-    public string wall;
-    public string mapbg;
     public int dropRate;
     public int dropRate1;
     public int[] buffRate;
@@ -188,7 +178,6 @@ namespace MB
             if (HasRow("skill", id))
             {
                 data = new SkillParam();
-                data.id = id;
                 data.name = Str("skill", id, "name");
                 data.type = Str("skill", id, "type");
                 data.atlas = Str("skill", id, "atlas");
@@ -234,8 +223,6 @@ namespace MB
             if (typeData == null)
                 return null;
             BallCfgData data = new BallCfgData();
-            data.idType = idType;
-            data.level = idType % 1000;
             data.typeData = typeData;
             return data;
         }
@@ -251,7 +238,6 @@ namespace MB
             if (HasRow("monster", id))
             {
                 data = new MonsterCfg();
-                data.id = id;
                 data.name = Str("monster", id, "name");
                 data.hp = Int("monster", id, "hp");
                 data.attack = Int("monster", id, "attack");
@@ -287,9 +273,6 @@ namespace MB
             if (HasRow("map", idMap))
             {
                 data = new MapCfg();
-                data.id = idMap;
-                data.wall = Str("map", idMap, "wall");
-                data.mapbg = Str("map", idMap, "mapbg");
                 data.dropRate = Int("map", idMap, "droprate");
                 data.dropRate1 = Int("map", idMap, "droprate1");
                 data.buffRate = Ints("map", idMap, "buffrate");
@@ -399,11 +382,8 @@ namespace MB
             if (HasRow("ball", id))
             {
                 data = new BallTypeData();
-                data.id = id;
                 data.name = Str("ball", id, "name");
-                data.iconAtlas = Str("ball", id, "icon_atlas");
                 data.icon = Str("ball", id, "icon");
-                data.baseType = Int("ball", id, "base_type");
                 data.bouncetype = Int("ball", id, "bouncetype");
                 data.strBall = Str("ball", id, "strBall");
                 data.strBig = Str("ball", id, "strBig");

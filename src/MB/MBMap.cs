@@ -6,7 +6,7 @@ namespace MB
     /// <summary>
     /// The battle field: 10 x 14 cells, cell (0, 0) its bottom-left corner, centred on the world
     /// origin that the battle camera looks at. Cells, world and screen convert through the camera
-    /// named "BattleCamera" (a camera of orthographic size 20 at the origin when there is none).
+    /// named "BattleCamera".
     /// </summary>
     public static class MBMap
     {
@@ -14,7 +14,6 @@ namespace MB
         public const float HEIGHT = 14.0f;
         // World length of one cell; the 14 cells of the field fit the 40 world units of the camera.
         public const float CELL_WORLD = 2.5f;
-        const float CAMERA_SIZE = 20.0f;
 
         static GameObject s_EffectRoot;
         static Camera s_Camera;
@@ -34,10 +33,6 @@ namespace MB
                 if (!s_EffectRoot)
                 {
                     s_EffectRoot = GameObject.Find("EffectRoot");
-                    if (!s_EffectRoot)
-                    {
-                        s_EffectRoot = new GameObject("EffectRoot");
-                    }
                 }
                 return s_EffectRoot;
             }
@@ -54,8 +49,7 @@ namespace MB
             {
                 if (!s_Camera)
                 {
-                    GameObject go = GameObject.Find("BattleCamera");
-                    s_Camera = go ? go.GetComponent<Camera>() : null;
+                    s_Camera = GameObject.Find("BattleCamera").GetComponent<Camera>();
                 }
                 return s_Camera;
             }
@@ -101,32 +95,14 @@ namespace MB
 
         public static Vector3 ScreenToWorld(Vector3 screenPos)
         {
-            Vector3 pos;
-            Camera cam = BattleCamera;
-            if (cam != null)
-            {
-                pos = cam.ScreenToWorldPoint(screenPos);
-            }
-            else
-            {
-                float halfH = CAMERA_SIZE;
-                float halfW = CAMERA_SIZE * Screen.width / Screen.height;
-                pos = new Vector3((screenPos.x / Screen.width * 2 - 1) * halfW, (screenPos.y / Screen.height * 2 - 1) * halfH, 0);
-            }
+            Vector3 pos = BattleCamera.ScreenToWorldPoint(screenPos);
             pos.z = 0;
             return pos;
         }
 
         public static Vector3 WorldToScreen(Vector3 worldPos)
         {
-            Camera cam = BattleCamera;
-            if (cam != null)
-            {
-                return cam.WorldToScreenPoint(worldPos);
-            }
-            float halfH = CAMERA_SIZE;
-            float halfW = CAMERA_SIZE * Screen.width / Screen.height;
-            return new Vector3((worldPos.x / halfW + 1) / 2 * Screen.width, (worldPos.y / halfH + 1) / 2 * Screen.height, 0);
+            return BattleCamera.WorldToScreenPoint(worldPos);
         }
 
         public static Vector3 ScreenToCell(Vector3 screenPos)

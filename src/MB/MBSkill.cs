@@ -23,7 +23,6 @@ namespace MB
         int m_nIndex;
         int m_nEmitCD;
         float m_fFireEnd;
-        bool m_bShow = true;
         // Offensive skill: fired this shot, next step called, BEGIN stage (0 none, 1 cut-in).
         bool m_bStart;
         bool m_bNextCalled;
@@ -120,11 +119,10 @@ namespace MB
         }
 
         /// <summary>
-        /// Shows or hides the skill's countdown over a monster (no art here).
+        /// Shows or hides the skill's countdown over a monster: there is no art to show.
         /// </summary>
         public void Show(bool bShow)
         {
-            m_bShow = bShow;
         }
 
         /// <summary>

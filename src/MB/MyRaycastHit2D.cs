@@ -14,9 +14,5 @@ namespace MB
         public Vector2 point;
         public Vector2 normal;
         public float distance;
-
-        public MyRaycastHit2D()
-        {
-        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -6,6 +7,8 @@ using UnityEngine;
 /// </summary>
 public static class Fixture
 {
+    // The battle's turn lines.
+    public static readonly List<string> Log = new List<string>();
     static readonly string s_folder = Path.Combine(Path.GetTempPath(), "ballgame-tests-" + System.Environment.ProcessId);
 
     public static MBGame Start(int idMap, bool bMulti = false, params int[] idTypes)
@@ -18,14 +21,9 @@ public static class Fixture
         DataMgr.Instance().Load();
         Random.seed = 1;
         MBGame game = BattleHost.CreateScene(1);
-        if (idTypes.Length == 0)
-        {
-            game.StartBattle(idMap, BattleHost.Soldiers(bMulti ? 4 : 1), bMulti);
-        }
-        else
-        {
-            game.StartBattle(idMap, BattleHost.Soldiers(bMulti ? 4 : 1), bMulti, idTypes);
-        }
+        Log.Clear();
+        game.OnTurnLog += Log.Add;
+        game.StartBattle(idMap, BattleHost.Soldiers(bMulti ? 4 : 1), bMulti, idTypes.Length == 0 ? null : idTypes);
         return game;
     }
 }

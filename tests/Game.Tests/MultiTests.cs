@@ -56,7 +56,7 @@ public class MultiTests
         msg.MsgBattle shot = new msg.MsgBattle();
         shot.CreateSubPlayer((int)MSG_BATTLE_SUB_TYPE.SHOOT, 90, 0, 0);
         SendAs(1, shot);
-        FramesUntil(() => game.TurnLog.Exists(s => s.Contains("(user1) angle")));
+        FramesUntil(() => Fixture.Log.Exists(s => s.Contains("(user1) angle")));
         BattleHost.Frames(100);
         Assert.DoesNotContain(MSG_BATTLE_SUB_TYPE.BUFF, got);
         Assert.Same(game.GetPlayerByIndex(0), game.CurActivePlayer);
@@ -126,9 +126,9 @@ public class MultiTests
     {
         MBGame game = Fixture.Start(2, true);
         BattleHost.Frames(530);
-        Assert.DoesNotContain(game.TurnLog, s => s.Contains("timed out"));
+        Assert.DoesNotContain(Fixture.Log, s => s.Contains("timed out"));
         FramesUntil(() => game.CurActivePlayer != game.GetPlayerByIndex(0));
-        Assert.Contains("turn 1: player 1 timed out", game.TurnLog);
+        Assert.Contains("turn 1: player 1 timed out", Fixture.Log);
         Assert.Same(game.GetPlayerByIndex(1), game.CurActivePlayer);
     }
 }

@@ -29,11 +29,18 @@ public class RookieTests
         return game;
     }
 
+    // A paused battle does not advance its time over a frame.
+    static bool Paused()
+    {
+        float time = MBGame.CurTime;
+        BattleHost.Frames(1);
+        return time == MBGame.CurTime;
+    }
+
     static void Settle(MBGame game)
     {
-        for (int i = 0; i < 3000 && !game.IsOver && !game.IsWaitingForShot() && !MBGame.IsPaused(); ++i)
+        for (int i = 0; i < 3000 && !game.IsOver && !game.IsWaitingForShot() && !Paused(); ++i)
         {
-            BattleHost.Frames(1);
         }
     }
 
@@ -41,16 +48,16 @@ public class RookieTests
     public void FirstBattleShowsOnceOnMapOne()
     {
         MBGame game = Fixture.Start(1);
-        Assert.True(MBGame.IsPaused());
+        Assert.True(Paused());
         Assert.Equal("First Battle", Shown());
         NGUITools.Click(Ctrl("Button_ok_guide"));
-        Assert.False(MBGame.IsPaused());
+        Assert.False(Paused());
         Assert.Null(Shown());
         Assert.Equal("1", DataMgr.Instance().GetString("rookie", 1, "type"));
         game.StartBattle(1, BattleHost.Soldiers(1), false);
-        Assert.False(MBGame.IsPaused());
+        Assert.False(Paused());
         Fixture.Start(2);
-        Assert.False(MBGame.IsPaused());
+        Assert.False(Paused());
     }
 
     [Fact]

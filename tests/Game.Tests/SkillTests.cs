@@ -48,7 +48,7 @@ public class SkillTests
         MBGame game = Start(2001, 1001, 2001, 2001);
         MonsterBall goblin = game.GetMonsters()[0];
         Shoot(game, 180);
-        Assert.Contains("Spin Blades>Goblin", game.TurnLog.Find(s => s.Contains("monsters hit")));
+        Assert.Contains("Spin Blades>Goblin", Fixture.Log.Find(s => s.Contains("monsters hit")));
         Assert.Equal(goblin.maxHp - 40, goblin.hp);
     }
 
@@ -77,7 +77,7 @@ public class SkillTests
         BattleHost.Frames(10);
         Assert.True(mage.isMoving);
         Wait(game);
-        Assert.Contains("off cd 2, skills: Rebound>", game.TurnLog.FindLast(s => s.Contains("monsters hit")));
+        Assert.Contains("off cd 2, skills: Rebound>", Fixture.Log.FindLast(s => s.Contains("monsters hit")));
         Assert.False(Armed(0));
     }
 
@@ -87,13 +87,13 @@ public class SkillTests
         MBGame game = Start(1001, 1001, 1001, 1001);
         MonsterBall goblin = game.GetMonsters()[0];
         Shoot(game, 90);
-        Assert.Contains("(0 fired)", game.TurnLog[game.TurnLog.Count - 1]);
+        Assert.Contains("(0 fired)", Fixture.Log[Fixture.Log.Count - 1]);
         MBStatusModule.AttachStatus(goblin, STATUS_TYPE.Confused, 0, 1, "effect", "confused");
         Shoot(game, 90);
-        Assert.Contains("(0 fired)", game.TurnLog[game.TurnLog.Count - 1]);
+        Assert.Contains("(0 fired)", Fixture.Log[Fixture.Log.Count - 1]);
         MBStatusModule.DelStatus(goblin, STATUS_TYPE.Confused);
         Shoot(game, 90);
-        Assert.Contains("Bone Spin>", game.TurnLog[game.TurnLog.Count - 1]);
+        Assert.Contains("Bone Spin>", Fixture.Log[Fixture.Log.Count - 1]);
     }
 
     [Fact]
