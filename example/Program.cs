@@ -10,12 +10,13 @@ public static class Program
     {
         int idMap = args.Length > 0 ? int.Parse(args[0]) : 1;
         bool bMulti = args.Length > 1 && args[1] == "multi";
+        // A fixed seed: each run of the same command plays the same battle.
+        UnityEngine.Random.seed = 1;
         MBGame game = BattleHost.CreateScene(1);
         game.OnTurnLog += Console.WriteLine;
         game.OnTurnLog += s => { if (s.Contains("monsters hit")) Console.WriteLine(Window()); };
         game.StartBattle(idMap, BattleHost.Soldiers(bMulti ? 4 : 1), bMulti);
         int turns = 0;
-        float angle = 250;
         while (!game.IsOver && turns < 60)
         {
             BattleHost.Frames(1);
@@ -29,7 +30,9 @@ public static class Program
             if (player != null && player.IsMine() && game.IsWaitingForShot())
             {
                 ++turns;
-                angle = (angle + 37) % 360;
+                // The drag points away from a live monster, a little to one side or the other each turn.
+                Vector3 d = game.GetMonsters().Find(m => !m.IsDead()).CellPos - player.CellPos;
+                float angle = (float)(Math.Atan2(d.y, d.x) * 180 / Math.PI) + 180 + (turns % 5 - 2) * 8;
                 bool bArmed = false;
                 if (player.IsOffSkillAvilable())
                 {

@@ -66,18 +66,10 @@ public class MBBullet : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// The skill's damage when the table gives one, else its owner's attack.
-    /// </summary>
     protected void Hit(Ballbase target)
     {
         m_Hits.Add(target);
-        int nDamage = MBDamageFormula.CalcBulletDamage(m_Owner, target);
-        if (nDamage > 0 && m_Skill.m_skillParam.damage > 0)
-        {
-            nDamage = m_Skill.m_skillParam.damage;
-        }
-        target.AddDamage(nDamage);
+        target.AddDamage(MBDamageFormula.CalcBulletDamage(m_Owner, target, m_Skill.m_skillParam.damage));
         m_Skill.OnHit(target);
     }
 

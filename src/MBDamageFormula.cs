@@ -3,7 +3,7 @@ using MB;
 
 /// <summary>
 /// Damage of a hit. A ball's attack is its table attack plus the BattleSoldier bonus
-/// (Ballbase.attack); an ATTACK_BUFF status adds Power percent. A weak-point hit does WEAK_TIMES
+/// (Ballbase.attack); its ATTACK_BUFF status adds Power percent to its bullets. A weak-point hit does WEAK_TIMES
 /// the body damage. Field hazards take a share of the team's maximum HP; IGNORE_ALL takes none.
 /// </summary>
 public class MBDamageFormula
@@ -12,14 +12,7 @@ public class MBDamageFormula
 
     public static int CalcDamage(Ballbase attacker, Ballbase target)
     {
-        float damage = attacker.attack;
-        MBStatus buff = attacker.GetStatusModule().GetStatus(STATUS_TYPE.ATTACK_BUFF);
-        if (buff != null)
-        {
-            damage += damage * buff.Power / 100.0f;
-        }
-        int nDamage = Mathf.FloorToInt(damage);
-        return nDamage < 1 ? 1 : nDamage;
+        return attacker.attack < 1 ? 1 : attacker.attack;
     }
 
     public static int CalcWeakDamage(Ballbase attacker, Ballbase target)
@@ -51,14 +44,22 @@ public class MBDamageFormula
     }
 
     /// <summary>
-    /// A skill's bullet hits with its owner's attack; IGNORE_ALLBULLET takes none.
+    /// A skill's bullet hits with the skill's table damage, or its owner's attack where the table
+    /// gives none, raised by the owner's ATTACK_BUFF; IGNORE_ALLBULLET takes none.
     /// </summary>
-    public static int CalcBulletDamage(Ballbase owner, Ballbase target)
+    public static int CalcBulletDamage(Ballbase owner, Ballbase target, int nSkillDamage)
     {
         if (target.GetStatusModule().TestStatus(STATUS_TYPE.IGNORE_ALLBULLET))
         {
             return 0;
         }
-        return CalcDamage(owner, target);
+        float damage = nSkillDamage > 0 ? nSkillDamage : owner.attack;
+        MBStatus buff = owner.GetStatusModule().GetStatus(STATUS_TYPE.ATTACK_BUFF);
+        if (buff != null)
+        {
+            damage += damage * buff.Power / 100.0f;
+        }
+        int nDamage = Mathf.FloorToInt(damage);
+        return nDamage < 1 ? 1 : nDamage;
     }
 }

@@ -320,6 +320,7 @@ public class MBGame : MonoBehaviour
         Singleton<MBBuffMgr>.Instance.OnNewRound(Round);
         MonsterBall boss = GetBoss();
         MBUIBattle.ShowBossHp(boss != null);
+        MyGui.GetCtrl("bossbg_battle").SetActive(boss != null);
         if (boss != null)
         {
             MBUIBattle.PlayBossHp();
@@ -374,6 +375,16 @@ public class MBGame : MonoBehaviour
         }
         for (int i = 0; i < m_Players.Count; ++i)
         {
+            if (m_Players[i].isMoving)
+            {
+                foreach (Collider2D col in m_Players[i].GetLeaveTrriger())
+                {
+                    if (col.name == "gravity")
+                    {
+                        m_Players[i].OnTriggerExitGravity();
+                    }
+                }
+            }
             m_Players[i].Run(CurTime);
         }
         for (int i = 0; i < m_Monsters.Count; ++i)
@@ -489,6 +500,7 @@ public class MBGame : MonoBehaviour
     /// </summary>
     void OnShotSettled()
     {
+        int nAngle = Mathf.RoundToInt(CurActivePlayer.GetArrowRotate());
         CurActivePlayer.ResetCD();
         MBUIBattle.EnableMenu(true);
         MBUIBattle.Instance.HideChargedBar();
@@ -504,7 +516,7 @@ public class MBGame : MonoBehaviour
             }
         }
         Log("turn " + m_nTurn + ": player " + (m_nCurPlayer + 1) + " (" + CurActivePlayer.GetName() + ") angle "
-            + Mathf.RoundToInt(CurActivePlayer.GetArrowRotate()) + ", monsters hit " + nHit + ", damage " + nDamage
+            + nAngle + ", monsters hit " + nHit + ", damage " + nDamage
             + ", team hp " + hp + "/" + maxHp + ", monsters left " + GetLiveMonsterCount() + ", stage " + (Round + 1) + "/" + m_Map.stages.Count
             + ", off cd " + MyGui.GetLabel("Label_h_battle" + (CurActivePlayer.index + 1)).text + TakeSkillLog());
         LogBuffs();
@@ -512,10 +524,10 @@ public class MBGame : MonoBehaviour
         {
             if (Round + 1 < m_Map.stages.Count)
             {
-                RollBuff();
                 MBUIBattle.Instance._MoveMap(false);
                 MBUIBattle.PlayWall(true);
                 LoadStage(Round + 1);
+                RollBuff();
                 NextPlayer();
                 return;
             }

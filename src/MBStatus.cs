@@ -12,11 +12,8 @@ public class STATUS_TYPE
     public const int MUL_FRIENDSPEED_ATTACK = 8;  //功率子弹速度
     public const int IGNORE_ALLBULLET = 9;  //无视所有子弹
     public const int IGNORE_ALL = 10;  //无视一切伤害
-    public const int Confused = 11;
     public const int ANTI_ABSORPTION = 12;
-    public const int AOE_HIT_REF = 13;
     public const int ANTI_OFF_NEG = 14;
-    public const int AOE_MAX_RAY = 15;
 }
 
 public class MBStatus

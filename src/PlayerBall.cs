@@ -611,9 +611,9 @@ public class PlayerBall : Ballbase
         {
             delayVel = oldVelocity.normalized * 5.0f;
         }
-        // With the AOE_HIT_REF status the push is scaled by its Power and the struck ball becomes
+        // With the MUL_FRIENDSPEED_ATTACK status the push is scaled by its Power and the struck ball becomes
         // BeActive, so it can deal damage through OnTriggerEnterMonster.
-        MBStatus status = GetStatusModule().GetStatus(STATUS_TYPE.AOE_HIT_REF);
+        MBStatus status = GetStatusModule().GetStatus(STATUS_TYPE.MUL_FRIENDSPEED_ATTACK);
         if (status != null)
         {
             delayVel *= status.Power;
@@ -1764,7 +1764,7 @@ public class PlayerBall : Ballbase
     }
 
     /// <summary>
-    /// Preview for AOE_MAX_RAY: casts to the first blocker, reflects once using the same normal
+    /// Preview for GUILD: casts to the first blocker, reflects once using the same normal
     /// rule as real monster hits, then casts again, giving a three-point line.
     /// </summary>
     void SimRay(Vector2 dir)
@@ -1981,7 +1981,7 @@ public class PlayerBall : Ballbase
         // rotation.
         myArrowTrans.eulerAngles = new Vector3(0, 0, dir.y < 0 ? (180 - rotateZ) : (180 + rotateZ));
 
-        if ((fDistance >= 4) && GetStatusModule().TestStatus(STATUS_TYPE.AOE_MAX_RAY))
+        if ((fDistance >= 4) && GetStatusModule().TestStatus(STATUS_TYPE.GUILD))
         {
             Vector2 xDir = (Quaternion.Euler(new Vector3(0, 0, (ushort)myArrowTrans.eulerAngles.z)) * Vector3.right).normalized;
             SimRay(xDir);

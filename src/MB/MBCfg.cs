@@ -155,8 +155,8 @@ namespace MB
     /// </summary>
     public class MBCfg
     {
-        // Share of the speed a ball loses on a bounce, on passing through a monster and per frame
-        // in a gravity zone.
+        // Share of the speed a ball loses on a bounce, on passing through a monster and on
+        // entering a gravity zone.
         public static float refMinus = 0.1f;
         public static float ThroughMinus = 0.2f;
         public static float gravityMinus = 0.03f;

@@ -225,6 +225,7 @@ namespace MB
                 }
                 m_nBeginStage = 0;
                 player.Shoot();
+                player.lastNormalVelocity = player.velocity.normalized;
                 player.CalcWakeUpTrigger();
             }
             bool bStop = m_skillParam.eOffType == OffExecuteType.FIRSTHIT_MONSTER_STOP && type == OffExecuteType.FIRSTMEET_MONSTER;

@@ -98,11 +98,11 @@ namespace MB
 
         public void ToMyTrun()
         {
-            // A confused monster skips the whole turn tick, so its countdowns stay frozen and its
+            // A stunned (MAKE_FAINT) monster skips the whole turn tick, so its countdowns stay frozen and its
             // off skill does not advance.
             if (GetOwner().IsMonster())
             {
-                MBStatus status = GetOwner().GetStatusModule().GetStatus(STATUS_TYPE.Confused);
+                MBStatus status = GetOwner().GetStatusModule().GetStatus(STATUS_TYPE.MAKE_FAINT);
                 if(status != null && status.IsValid())
                 {
                     return;;

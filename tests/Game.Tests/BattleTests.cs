@@ -106,6 +106,13 @@ public class BattleTests
         Shoot(game, 2, 7, 180);
         BattleHost.Frames(3);
         Assert.Equal(game.maxHp / 20, game.maxHp - game.hp);
+        bool bShown = false;
+        foreach (Transform t in MB.MBMap.EffectRootTrans)
+        {
+            UILabel label = t.GetComponent<UILabel>();
+            bShown |= label != null && label.text == (game.maxHp / 20).ToString();
+        }
+        Assert.True(bShown);
     }
 
     [Fact]
@@ -124,12 +131,19 @@ public class BattleTests
     }
 
     [Fact]
-    public void GravityZoneSlowsTheBall()
+    public void GravityZoneSlowsTheBallAndItsEffectsEndWhenItLeaves()
     {
         MBGame game = Fixture.Start(2);
         PlayerBall p = Shoot(game, 5, 2, 90);
         BattleHost.Frames(5);
         Assert.True(p.velocity.magnitude < p.speed - 6 * p.Drag * MBGame.FrameDelta - 0.5f);
+        Assert.True(p.TestEffect("effect", "gravitybuff3"));
+        for (int i = 0; i < 100 && p.CellPos.y < 10; ++i)
+        {
+            BattleHost.Frames(1);
+        }
+        Assert.True(p.isMoving);
+        Assert.False(p.TestEffect("effect", "gravitybuff3"));
     }
 
     [Fact]

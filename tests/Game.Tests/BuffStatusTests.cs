@@ -19,9 +19,9 @@ public class BuffStatusTests
         return list;
     }
 
-    static void Shoot(MBGame game)
+    static void Shoot(MBGame game, float angle = 270)
     {
-        BattleHost.Drag(game.CurActivePlayer, 270, 6);
+        BattleHost.Drag(game.CurActivePlayer, angle, 6);
         for (int i = 0; i < 3000 && !game.IsOver && !game.IsWaitingForShot(); ++i)
         {
             BattleHost.Frames(1);
@@ -105,10 +105,15 @@ public class BuffStatusTests
     }
 
     [Fact]
-    public void NewStageClearsTheBuffs()
+    public void NewStageClearsTheBuffsAndTheLastStageRollsFromTheSecondTable()
     {
         MBGame game = Fixture.Start(2);
         Mgr.mDropRate = 0;
+        Mgr.mDropRate1 = 100;
+        for (int i = 0; i < 11; ++i)
+        {
+            Mgr.SetBuffRate1((BUFF_TYPE)i, i == 7 ? 100 : 0);
+        }
         Mgr.CreateBuff(5, new Vector3(50, 50, 0));
         foreach (MonsterBall monster in game.GetMonsters())
         {
@@ -116,7 +121,7 @@ public class BuffStatusTests
         }
         Shoot(game);
         Assert.Equal(1, game.Round);
-        Assert.False(Mgr.HasBuff());
+        Assert.Equal(7, Assert.Single(Buffs()).BuffType);
     }
 
     [Fact]
@@ -149,12 +154,26 @@ public class BuffStatusTests
     }
 
     [Fact]
-    public void AttackBuffRaisesTheDamage()
+    public void FriendSpeedAttackStatusMakesTheStruckTeamBallActive()
     {
-        MBGame game = Fixture.Start(2);
-        Ballbase ball = game.GetPlayerByIndex(1);
-        MonsterBall monster = game.GetMonsters()[0];
-        MBStatusModule.AttachStatus(ball, STATUS_TYPE.ATTACK_BUFF, 50, 2, null, null);
-        Assert.Equal(Mathf.FloorToInt(ball.attack * 1.5f), MBDamageFormula.CalcDamage(ball, monster));
+        MBGame game = Fixture.Start(2, false, 2001, 1001, 2001, 2001);
+        Ballbase knight = game.GetPlayerByIndex(1);
+        MBStatusModule.AttachStatus(game.GetPlayerByIndex(0), STATUS_TYPE.MUL_FRIENDSPEED_ATTACK, 3, 1, null, null);
+        BattleHost.Drag(game.CurActivePlayer, 180, 6);
+        for (int i = 0; i < 300 && !knight.isMoving; ++i)
+        {
+            BattleHost.Frames(1);
+        }
+        Assert.True(knight.BeActive);
+    }
+
+    [Fact]
+    public void AttackBuffRaisesTheBulletDamage()
+    {
+        MBGame game = Fixture.Start(2, false, 2001, 3001, 2001, 2001);
+        MonsterBall goblin = game.GetMonsters()[0];
+        MBStatusModule.AttachStatus(game.GetPlayerByIndex(1), 2);
+        Shoot(game, 180);
+        Assert.Equal(goblin.maxHp - 60, goblin.hp);
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MB;
 using UnityEngine;
 using Xunit;
@@ -82,18 +83,42 @@ public class SkillTests
     }
 
     [Fact]
-    public void MonsterSkillFiresWhenItsCountdownEndsUnlessConfused()
+    public void BeginSkillBeamsFollowTheShot()
+    {
+        MBGame game = Start(1001, 1001, 1001, 1001);
+        PlayerBall knight = (PlayerBall)game.GetPlayerByIndex(0);
+        knight.SetNextTurn(0);
+        Tap(0);
+        BattleHost.Drag(knight, 210, 6);
+        List<int> angles = new List<int>();
+        for (int i = 0; i < 100 && angles.Count == 0; ++i)
+        {
+            BattleHost.Frames(1);
+            foreach (Transform t in MBMap.EffectRootTrans)
+            {
+                if (t.GetComponent<MBBulletRay>())
+                {
+                    angles.Add(Mathf.RoundToInt(t.eulerAngles.z - knight.GetArrowRotate()));
+                }
+            }
+        }
+        Assert.Equal(new List<int> { 0, 15, 30 }, angles);
+    }
+
+    [Fact]
+    public void MonsterSkillFiresWhenItsCountdownEndsUnlessFainted()
     {
         MBGame game = Start(1001, 1001, 1001, 1001);
         MonsterBall goblin = game.GetMonsters()[0];
         Shoot(game, 90);
         Assert.Contains("(0 fired)", Fixture.Log[Fixture.Log.Count - 1]);
-        MBStatusModule.AttachStatus(goblin, STATUS_TYPE.Confused, 0, 1, "effect", "confused");
+        MBStatusModule.AttachStatus(goblin, STATUS_TYPE.MAKE_FAINT, 0, 1, "effect", "confused");
         Shoot(game, 90);
         Assert.Contains("(0 fired)", Fixture.Log[Fixture.Log.Count - 1]);
-        MBStatusModule.DelStatus(goblin, STATUS_TYPE.Confused);
+        MBStatusModule.DelStatus(goblin, STATUS_TYPE.MAKE_FAINT);
         Shoot(game, 90);
         Assert.Contains("Bone Spin>", Fixture.Log[Fixture.Log.Count - 1]);
+        Assert.True(goblin.IsShield());
     }
 
     [Fact]

@@ -54,7 +54,7 @@ public class WindowTests
         Settle(game);
         UISlider bar = MyGui.GetSlider("Slider_enemy_battle");
         Assert.Equal("STAGE  2", MyGui.GetLabel("Label5_h_battle").text);
-        Assert.True(bar.gameObject.activeSelf);
+        Assert.True(bar.gameObject.activeSelf && MyGui.GetCtrl("bossbg_battle").activeSelf);
         Assert.Equal(1f, bar.value);
         MonsterBall boss = game.GetBoss();
         boss.AddDamage(1000);
