@@ -52,7 +52,6 @@ public class Ballbase : MonoBehaviour
 
     protected Hashtable mEventParam = new Hashtable();
     protected ArrayList mListEvent = new ArrayList();
-    protected PlayState mState;
 
     MBStatusModule mStatusModule = new MBStatusModule();
     MBSkillModel mSkillModel = new MBSkillModel();
@@ -227,9 +226,11 @@ public class Ballbase : MonoBehaviour
         myTrans.localPosition = new Vector3(pos.x, pos.y, b ? -1.0f : 0.0f);
     }
 
+    /// <summary>
+    /// The state picks the ball's animation; there is no art to play.
+    /// </summary>
     public void ChangeState(PlayState state)
     {
-        mState = state;
     }
 
     /// <summary>
@@ -237,12 +238,10 @@ public class Ballbase : MonoBehaviour
     /// </summary>
     public void ChangeState(PlayState state, float f)
     {
-        mState = state;
     }
 
     public void ChangeState(PlayState state, bool b)
     {
-        mState = state;
     }
 
     /// <summary>

@@ -80,18 +80,6 @@ public class MBGame : MonoBehaviour
 
     public static MBGame Instance()
     {
-        if (!s_Instance)
-        {
-            GameObject go = GameObject.Find("MBGame");
-            if (go)
-            {
-                s_Instance = go.GetComponent<MBGame>();
-            }
-            if (!s_Instance)
-            {
-                s_Instance = new GameObject("MBGame").AddComponent<MBGame>();
-            }
-        }
         return s_Instance;
     }
 

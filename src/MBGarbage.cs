@@ -5,22 +5,9 @@ using System.Collections.Generic;
 /// A pool of objects by name: Add hides an object and keeps it, Spawn hands a kept one back or
 /// makes a new one from its bundle.
 /// </summary>
-public class MBGarbage
+public class MBGarbage : Singleton<MBGarbage>
 {
-    static MBGarbage s_Instance;
     Dictionary<string, Stack<GameObject>> m_Pool = new Dictionary<string, Stack<GameObject>>();
-
-    public static MBGarbage Instance
-    {
-        get
-        {
-            if (s_Instance == null)
-            {
-                s_Instance = new MBGarbage();
-            }
-            return s_Instance;
-        }
-    }
 
     public GameObject Spawn(string bundle, string name)
     {

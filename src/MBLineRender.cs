@@ -1,13 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// The aim preview line: three points and whether it is shown.
+/// The aim preview line: its three points. There is no renderer to show or hide it.
 /// </summary>
 public class MBLineRender
 {
     static MBLineRender s_Instance;
     Vector3[] m_Pos = new Vector3[3];
-    bool m_bShow;
 
     public static MBLineRender Instance()
     {
@@ -27,6 +26,5 @@ public class MBLineRender
 
     public void Show(bool bShow)
     {
-        m_bShow = bShow;
     }
 }

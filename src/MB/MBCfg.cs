@@ -53,7 +53,6 @@ public class BallMapKey
 public class BallTypeData
 {
     public string name;
-    public string icon;
     public int bouncetype;
     public string strBall;
     public string strBig;
@@ -383,7 +382,6 @@ namespace MB
             {
                 data = new BallTypeData();
                 data.name = Str("ball", id, "name");
-                data.icon = Str("ball", id, "icon");
                 data.bouncetype = Int("ball", id, "bouncetype");
                 data.strBall = Str("ball", id, "strBall");
                 data.strBig = Str("ball", id, "strBig");

@@ -3,21 +3,19 @@ using System.Collections.Generic;
 namespace msg
 {
     /// <summary>
-    /// A battle message sent to the room: its sender, its sub type, the command of a sync message
-    /// and its parameters in the order they were given.
+    /// A battle message sent to the room: its sender, its sub type and its parameters in the order
+    /// they were given.
     /// </summary>
     public class MsgBattle
     {
         public long idUser;
         public MSG_BATTLE_SUB_TYPE eSubType;
-        public int nCmd;
         public List<int> listParam = new List<int>();
         public float fCharged;
 
         public void CreateSyncMsg(int cmd, int id, int index)
         {
             eSubType = MSG_BATTLE_SUB_TYPE.SYNC;
-            nCmd = cmd;
             listParam.Add(id);
             listParam.Add(index);
         }

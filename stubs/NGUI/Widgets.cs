@@ -55,7 +55,7 @@ public class UISlider : MonoBehaviour
 }
 
 public class UIButton : MonoBehaviour { public bool isEnabled = true; }
-public class UIDrawCall : MonoBehaviour { public enum Clipping { None, SoftClip, ConstrainButDontClip } }
+public class UIDrawCall : MonoBehaviour { public enum Clipping { None, SoftClip } }
 
 public class UIPanel : MonoBehaviour
 {

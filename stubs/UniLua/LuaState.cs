@@ -18,8 +18,7 @@ namespace UniLua
         Script m_Script = new Script(CoreModules.None);
         List<DynValue> m_Stack = new List<DynValue>();
 
-        // MoonSharp takes the UnityEngine.* stand-ins for Unity: its warm-up message is kept off the console and
-        // its print goes to the console.
+        // MoonSharp takes the UnityEngine.* stand-ins for Unity: its warm-up message is kept off the console.
         static LuaState()
         {
             TextWriter console = Console.Out;
@@ -27,8 +26,6 @@ namespace UniLua
             try { Script.WarmUp(); }
             finally { Console.SetOut(console); }
         }
-
-        public LuaState() { m_Script.Options.DebugPrint = Console.WriteLine; }
 
         // Index 1..n from the bottom, -1..-n from the top; outside the stack is nil.
         DynValue At(int index)

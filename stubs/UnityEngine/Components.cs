@@ -8,7 +8,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 1f;
-        public bool orthographic = true;
 
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {

@@ -13,8 +13,8 @@ namespace UnityEngine
         internal static float s_deltaTime;
         internal static int s_frameCount;
 
-        // One frame: advance time and input, relay the game server's messages, Start/Update every live active
-        // enabled MonoBehaviour in creation order, then resume the due coroutines.
+        // One frame: advance time and input, relay the game server's messages, Update every live active enabled
+        // MonoBehaviour in creation order, then resume the due coroutines.
         public static void Tick(float deltaTime)
         {
             s_frameCount++;
@@ -24,16 +24,7 @@ namespace UnityEngine
             Input.NewFrame();
             GameServer.Relay();
             foreach (MonoBehaviour mb in s_behaviours.ToArray())
-            {
-                if (!Runs(mb)) continue;
-                if (!mb.m_started)
-                {
-                    mb.m_started = true;
-                    mb.CallMessage("Start");
-                    if (!Runs(mb)) continue;
-                }
-                mb.CallMessage("Update");
-            }
+                if (Runs(mb)) mb.CallMessage("Update");
             foreach (Coroutine c in s_coroutines.ToArray())
             {
                 if (!c.m_done && (c.m_owner.m_destroyed || !c.m_owner.gameObject.activeInHierarchy)) c.m_done = true;
@@ -44,7 +35,7 @@ namespace UnityEngine
             s_objects.RemoveAll(go => go.m_destroyed);
         }
 
-        // Destroys every object (no OnDestroy) and zeroes time, input and screen; tests call it between tests.
+        // Destroys every object and zeroes time, input and screen; tests call it between tests.
         public static void Reset()
         {
             foreach (GameObject go in s_objects)

@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        internal bool m_awoken, m_started;
+        internal bool m_awoken;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -67,48 +67,31 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_seconds = seconds; }
     }
 
-    // A running coroutine: a stack of IEnumerators (a yielded IEnumerator runs to completion first).
+    // A running coroutine: it waits a frame on null and the given time on WaitForSeconds.
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_owner;
-        readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
+        readonly IEnumerator m_routine;
         internal bool m_done;
         int m_waitFrame;
         double m_waitUntil = -1;
-        Coroutine m_waitFor;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { m_owner = owner; m_stack.Push(routine); }
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { m_owner = owner; m_routine = routine; }
 
         internal bool Ready()
         {
-            return !m_done && Time.frameCount > m_waitFrame && (m_waitUntil < 0 || EngineHost.s_time >= m_waitUntil)
-                && (m_waitFor == null || m_waitFor.m_done);
+            return !m_done && Time.frameCount > m_waitFrame && (m_waitUntil < 0 || EngineHost.s_time >= m_waitUntil);
         }
 
-        // Runs until the next yield that waits (null, WaitForSeconds, a Coroutine) or the end.
+        // Runs until the next yield or the end.
         internal void Step()
         {
             m_waitUntil = -1;
-            m_waitFor = null;
-            while (!m_done)
-            {
-                IEnumerator top = m_stack.Peek();
-                bool more;
-                try { more = top.MoveNext(); }
-                catch { m_done = true; throw; }
-                if (!more)
-                {
-                    m_stack.Pop();
-                    m_done = m_stack.Count == 0;
-                    continue;
-                }
-                object current = top.Current;
-                if (current is IEnumerator nested) { m_stack.Push(nested); continue; }
-                m_waitFrame = Time.frameCount;
-                if (current is WaitForSeconds w) m_waitUntil = EngineHost.s_time + w.m_seconds;
-                else m_waitFor = current as Coroutine;
-                return;
-            }
+            try { m_done = !m_routine.MoveNext(); }
+            catch { m_done = true; throw; }
+            if (m_done) return;
+            m_waitFrame = Time.frameCount;
+            if (m_routine.Current is WaitForSeconds w) m_waitUntil = EngineHost.s_time + w.m_seconds;
         }
     }
 }

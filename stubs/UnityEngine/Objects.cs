@@ -21,22 +21,12 @@ namespace UnityEngine
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public override bool Equals(object other) => base.Equals(other);
-        public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name + " (" + GetType().Name + ")";
 
         public static void Destroy(Object obj) { if (obj) obj.DestroyNow(); }
         internal virtual void DestroyNow() { m_destroyed = true; }
 
-        // A deep copy of a GameObject (or of the GameObject a component is on) with Awake on the copies.
-        public static Object Instantiate(Object original)
-        {
-            if (original is GameObject go) return Cloner.Clone(go);
-            if (original is Component c) return Cloner.Clone(c.gameObject, c);
-            Object copy = (Object)original.MemberwiseClone();
-            copy.m_destroyed = false;
-            return copy;
-        }
+        // A copy of a GameObject prefab with Awake on the copies.
+        public static Object Instantiate(Object original) { return Cloner.Clone((GameObject)original); }
     }
 
     public class Component : Object
@@ -51,14 +41,11 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) => m_gameObject.CompareTag(tag);
         public T GetComponent<T>() where T : Component { return m_gameObject.GetComponent<T>(); }
-        public T GetComponentInChildren<T>() where T : Component { return m_gameObject.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
 
         internal override void DestroyNow()
         {
             if (this is Transform) return; // destroy the GameObject instead, as in Unity
             if (m_gameObject != null) m_gameObject.m_components.Remove(this);
-            if (this is MonoBehaviour mb && mb.m_awoken) mb.CallMessage("OnDestroy");
             m_destroyed = true;
         }
     }
@@ -79,7 +66,6 @@ namespace UnityEngine
         public int layer;
         public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
 
         // An asset (prefab) is not in the scene: no Awake/Update, not found by Find, until Instantiate'd.
@@ -167,22 +153,11 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb && !mb.m_destroyed) mb.CallMessage(methodName, value);
         }
 
-        // A live object active in the hierarchy, by name or by path "a/b" ("/a/b" from a root).
+        // A live object active in the hierarchy, by name.
         public static GameObject Find(string name)
         {
-            string[] parts = name.TrimStart('/').Split('/');
             foreach (GameObject go in EngineHost.Objects())
-            {
-                if (!go.activeInHierarchy || go.m_name != parts[parts.Length - 1]) continue;
-                Transform t = go.m_transform;
-                bool match = true;
-                for (int i = parts.Length - 2; i >= 0 && match; --i)
-                {
-                    t = t.m_parent;
-                    match = t != null && t.m_gameObject.m_name == parts[i];
-                }
-                if (match && (!name.StartsWith("/") || t.m_parent == null)) return go;
-            }
+                if (go.activeInHierarchy && go.m_name == name) return go;
             return null;
         }
 
@@ -196,11 +171,7 @@ namespace UnityEngine
         void DestroyTree()
         {
             m_destroyed = true;
-            foreach (Component c in m_components.ToArray())
-            {
-                if (c is MonoBehaviour mb && mb.m_awoken && !mb.m_destroyed) mb.CallMessage("OnDestroy");
-                c.m_destroyed = true;
-            }
+            foreach (Component c in m_components) c.m_destroyed = true;
             foreach (Transform child in m_transform.m_children.ToArray()) child.m_gameObject.DestroyTree();
         }
     }

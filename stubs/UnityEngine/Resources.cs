@@ -15,21 +15,18 @@ namespace UnityEngine
         // Host side: the folder holding the layout files (default: res beside the program).
         public static string RootPath = Path.Combine(AppContext.BaseDirectory, "res");
 
-        public static Object Load(string path) => Load(path, typeof(GameObject));
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-        // GameObject (or Object): the prefab of res/<path>.txt, else a blank placeholder named after the last part
-        // of the path; Texture: a blank 128 x 128 texture; other types: a new one.
+        // GameObject: the prefab of res/<path>.txt, else a blank placeholder named after the last part of the path;
+        // Texture: a blank 128 x 128 texture.
         public static Object Load(string path, Type type)
         {
-            bool isGo = type.IsAssignableFrom(typeof(GameObject));
+            bool isGo = type == typeof(GameObject);
             string key = (isGo ? "GameObject" : type.FullName) + ":" + path;
             if (s_cache.TryGetValue(key, out Object asset)) return asset;
             string shortName = path.Substring(path.LastIndexOf('/') + 1), file = Path.Combine(RootPath, path + ".txt");
             if (isGo) asset = File.Exists(file) ? BuildPrefab(shortName, file) : new GameObject(shortName, true);
-            else if (typeof(Texture).IsAssignableFrom(type)) asset = new Texture { width = 128, height = 128 };
-            else if (type.GetConstructor(Type.EmptyTypes) != null) asset = (Object)Activator.CreateInstance(type);
-            else return null;
+            else asset = new Texture { width = 128, height = 128 };
             asset.name = shortName;
             return s_cache[key] = asset;
         }
@@ -44,8 +41,7 @@ namespace UnityEngine
         internal static void ClearCache() { s_cache.Clear(); }
 
         // One line per object: path TAB components(,) TAB member=value(;). Lines starting with '#' are comments.
-        // Members: the GameObject keys active/tag/layer, else the first listed component with that public field or
-        // property; the Transform is listed last (e.g. localPosition=0,100,0).
+        // Members: the GameObject key active, else the first listed component with that public field or property.
         static GameObject BuildPrefab(string rootName, string file)
         {
             GameObject root = new GameObject(rootName, true);
@@ -61,18 +57,7 @@ namespace UnityEngine
                     foreach (string typeName in fields[1].Split(','))
                         if (typeName.Trim().Length > 0) added.Add(go.AddComponent(FindType(typeName.Trim(), where)));
                 if (fields.Length < 3) continue;
-                added.Add(go.transform);
-                // Split on ';', keeping a piece that does not start with "member=" with the one before, so Lua
-                // such as "SaveRookie();GuideClick()" stays one value.
-                List<string> assignments = new List<string>();
-                foreach (string piece in fields[2].Split(';'))
-                {
-                    int eq = piece.IndexOf('=');
-                    if (!(eq > 0 && IsMember(piece.Substring(0, eq).Trim(), added)) && assignments.Count > 0)
-                        assignments[assignments.Count - 1] += ";" + piece;
-                    else if (piece.Trim().Length > 0) assignments.Add(piece);
-                }
-                foreach (string a in assignments) Assign(go, added, a, where);
+                foreach (string a in fields[2].Split(';')) Assign(go, added, a, where);
             }
             return root;
         }
@@ -108,11 +93,6 @@ namespace UnityEngine
             throw new InvalidDataException(where + "no component " + name);
         }
 
-        static bool IsMember(string name, List<Component> components)
-        {
-            return name == "active" || name == "tag" || name == "layer" || components.Exists(c => FindMember(c.GetType(), name) != null);
-        }
-
         static MemberInfo FindMember(Type type, string name)
         {
             FieldInfo f = type.GetField(name, BindingFlags.Instance | BindingFlags.Public);
@@ -126,8 +106,6 @@ namespace UnityEngine
             int eq = assignment.IndexOf('=');
             string member = assignment.Substring(0, eq).Trim(), value = assignment.Substring(eq + 1);
             if (member == "active") { go.SetActive(bool.Parse(value.Trim())); return; }
-            if (member == "tag") { go.tag = value.Trim(); return; }
-            if (member == "layer") { go.layer = int.Parse(value.Trim(), CultureInfo.InvariantCulture); return; }
             foreach (Component c in components)
             {
                 MemberInfo m = FindMember(c.GetType(), member);
@@ -139,18 +117,7 @@ namespace UnityEngine
 
         static object Convert(string value, Type type)
         {
-            if (type == typeof(string)) return value;
-            string v = value.Trim();
-            if (type.IsEnum) return Enum.Parse(type, v, true);
-            if (type == typeof(Vector3) || type == typeof(Vector2))
-            {
-                string[] p = v.Split(',');
-                float[] f = new float[3];
-                for (int i = 0; i < p.Length && i < 3; ++i) f[i] = float.Parse(p[i].Trim(), CultureInfo.InvariantCulture);
-                Vector3 vec = new Vector3(f[0], f[1], f[2]);
-                return type == typeof(Vector3) ? (object)vec : (Vector2)vec;
-            }
-            return System.Convert.ChangeType(v, type, CultureInfo.InvariantCulture);
+            return type == typeof(string) ? value : System.Convert.ChangeType(value.Trim(), type, CultureInfo.InvariantCulture);
         }
     }
 }

@@ -51,17 +51,8 @@ namespace UnityEngine
             if (m_gameObject.activeInHierarchy) EngineHost.AwakeTree(m_gameObject);
         }
 
-        // A direct child by name, or a path of children "a/b".
-        public Transform Find(string name)
-        {
-            Transform t = this;
-            foreach (string part in name.Split('/'))
-            {
-                t = t.m_children.Find(c => c.m_gameObject.name == part);
-                if (t == null) return null;
-            }
-            return t;
-        }
+        // A direct child by name.
+        public Transform Find(string name) { return m_children.Find(c => c.m_gameObject.name == name); }
 
         public Vector3 TransformPoint(Vector3 point)
         {
