@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A damage number over the field (one per damage wall, growing as the wall hits again), shown
-/// on its UILabel when it has one.
+/// on its UILabel (layout atlas/bloodnum).
 /// </summary>
 public class MBHud : MonoBehaviour
 {
@@ -21,10 +21,6 @@ public class MBHud : MonoBehaviour
     public void Show(int number, bool bNew)
     {
         m_nNumber = number;
-        UILabel label = gameObject.GetComponentInChildren<UILabel>();
-        if (label != null)
-        {
-            label.text = number.ToString();
-        }
+        gameObject.GetComponentInChildren<UILabel>().text = number.ToString();
     }
 }

@@ -12,8 +12,8 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
         static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
 
-        // Host side: the folder holding the layout files (default: res beside the program).
-        public static string RootPath = Path.Combine(AppContext.BaseDirectory, "res");
+        // The folder holding the layout files: res beside the program.
+        static readonly string s_root = Path.Combine(AppContext.BaseDirectory, "res");
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
@@ -24,7 +24,7 @@ namespace UnityEngine
             bool isGo = type == typeof(GameObject);
             string key = (isGo ? "GameObject" : type.FullName) + ":" + path;
             if (s_cache.TryGetValue(key, out Object asset)) return asset;
-            string shortName = path.Substring(path.LastIndexOf('/') + 1), file = Path.Combine(RootPath, path + ".txt");
+            string shortName = path.Substring(path.LastIndexOf('/') + 1), file = Path.Combine(s_root, path + ".txt");
             if (isGo) asset = File.Exists(file) ? BuildPrefab(shortName, file) : new GameObject(shortName, true);
             else asset = new Texture { width = 128, height = 128 };
             asset.name = shortName;

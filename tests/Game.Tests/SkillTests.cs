@@ -112,7 +112,7 @@ public class SkillTests
         MonsterBall goblin = game.GetMonsters()[0];
         Shoot(game, 90);
         Assert.Contains("(0 fired)", Fixture.Log[Fixture.Log.Count - 1]);
-        MBStatusModule.AttachStatus(goblin, STATUS_TYPE.MAKE_FAINT, 0, 1, "effect", "confused");
+        MBStatusModule.AttachStatus(goblin, STATUS_TYPE.MAKE_FAINT, 0, 1, "effect", "faint");
         Shoot(game, 90);
         Assert.Contains("(0 fired)", Fixture.Log[Fixture.Log.Count - 1]);
         MBStatusModule.DelStatus(goblin, STATUS_TYPE.MAKE_FAINT);
