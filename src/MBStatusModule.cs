@@ -39,7 +39,7 @@ public class MBStatusModule
             MBStatus ObjStatus = AttachStatus(ObjRole, nIDStatus, nPower, nTimes, effectbun, effectname);
             if (ObjStatus != null)
                 ObjStatus.OnRoundBegin(ObjRole.GetStatusModule());
-            retStatus = ObjStatus;
+            retStatus = ObjStatus ?? retStatus;
             // Ends when idnext is 0 or lower; a cycle in the table would loop forever.
             nIDStatusCfg = int.Parse(GameProcedure.GetData("status", nIDStatusCfg, "idnext"));
         } while (nIDStatusCfg > 0);

@@ -1227,7 +1227,7 @@ public class PlayerBall : Ballbase
     /// <summary>
     /// Turn bookkeeping: at the start of a battle the cooldown is reset to the offensive skill CD,
     /// and later turns count it down by one, never below 0. Once it reaches 0 it stays ready and
-    /// nothing is replayed.
+    /// nothing is replayed; the statuses still take their turn.
     /// </summary>
     public override void ToMyTrun(bool bStart)
     {
@@ -1239,6 +1239,7 @@ public class PlayerBall : Ballbase
         lastNormalVelocity = Vector3.zero;
         if (!bStart && m_NextTurn == 0)
         {
+            GetStatusModule().OnMyTurn();
             return;
         }
         if (bStart)

@@ -67,9 +67,11 @@ public class UILogicRookie : UIBase {
         }
 
         // If the target is not found the window stays active where it is and the previous click
-        // action is kept.
+        // action is kept, with the previous target still disabled.
         if (parentTrans==null) {
             Debug.LogError("cant find ctrl!node id:" + mCurNode.ctrl);
+            if(mTargetScript)
+                mTargetScript.enabled = false;
             return;
         }
 

@@ -142,6 +142,11 @@ public class BuffStatusTests
         Assert.True(ball.GetStatusModule().TestStatus(STATUS_TYPE.ATTACK_BUFF));
         ball.GetStatusModule().OnRoundEnd();
         Assert.False(ball.GetStatusModule().HasStatus(STATUS_TYPE.ATTACK_BUFF));
+        // IGNORE_ALL counts down on the ball's own turn, also once its skill is ready.
+        ((PlayerBall)ball).SetNextTurn(0);
+        MBStatusModule.AttachStatus(ball, STATUS_TYPE.IGNORE_ALL, 0, 1, null, null);
+        ball.ToMyTrun(false);
+        Assert.False(ball.GetStatusModule().HasStatus(STATUS_TYPE.IGNORE_ALL));
     }
 
     [Fact]
