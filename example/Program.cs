@@ -34,7 +34,7 @@ public static class Program
                 Vector3 d = game.GetMonsters().Find(m => !m.IsDead()).CellPos - player.CellPos;
                 float angle = (float)(Math.Atan2(d.y, d.x) * 180 / Math.PI) + 180 + (turns % 5 - 2) * 8;
                 bool bArmed = false;
-                if (player.IsOffSkillAvilable())
+                if (player.IsOffSkillAvailable())
                 {
                     NGUITools.Click(MyGui.GetCtrl("head_battle" + (player.index + 1)));
                     bArmed = MyGui.GetCtrl("go_battle" + (player.index + 1)).activeSelf;

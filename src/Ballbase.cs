@@ -251,7 +251,7 @@ public class Ballbase : MonoBehaviour
     {
     }
 
-    public MBHud SpwanHud()
+    public MBHud SpawnHud()
     {
         GameObject go = MBGarbage.Instance.Spawn("atlas", "bloodnum");
         go.transform.parent = MBMap.EffectRootTrans;
@@ -415,7 +415,7 @@ public class Ballbase : MonoBehaviour
     {
     }
 
-    public virtual void ToMyTrun(bool bStart)
+    public virtual void ToMyTurn(bool bStart)
     {
     }
 

@@ -13,7 +13,7 @@ public class MBBuffMgr : Singleton<MBBuffMgr>
     public bool syncFlag { get; private set; }
 
     private bool m_bBorn = false;
-    private int m_eTypeBron = 0;
+    private int m_eTypeBorn = 0;
     private Vector3 m_vPos = Vector3.zero;
 
     /// <summary>
@@ -68,7 +68,7 @@ public class MBBuffMgr : Singleton<MBBuffMgr>
         // by 10 and is scaled back here.
         if (m_bBorn)
         {
-            MBBuff obj = MBBuff.CreateBuff(m_eTypeBron, m_vPos / 10f);
+            MBBuff obj = MBBuff.CreateBuff(m_eTypeBorn, m_vPos / 10f);
             if(obj != null)
                 m_listBuff.Add(obj);
         }
@@ -321,7 +321,7 @@ public class MBBuffMgr : Singleton<MBBuffMgr>
     {
         this.syncFlag = true;
         m_bBorn = bBorn;
-        m_eTypeBron = eType;
+        m_eTypeBorn = eType;
         m_vPos = vPos;
     }
 }

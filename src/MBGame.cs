@@ -172,11 +172,11 @@ public class MBGame : MonoBehaviour
             maxHp += player.maxHp;
         }
         hp = maxHp;
-        MBUIBattle.Instance.InitMulity();
+        MBUIBattle.Instance.InitMulti();
         LoadStage(0);
         for (int i = 0; i < m_Players.Count; ++i)
         {
-            m_Players[i].ToMyTrun(true);
+            m_Players[i].ToMyTurn(true);
         }
         BeginPlayerTurn();
     }
@@ -365,7 +365,7 @@ public class MBGame : MonoBehaviour
         {
             if (m_Players[i].isMoving)
             {
-                foreach (Collider2D col in m_Players[i].GetLeaveTrriger())
+                foreach (Collider2D col in m_Players[i].GetLeaveTrigger())
                 {
                     if (col.name == "gravity")
                     {
@@ -459,7 +459,7 @@ public class MBGame : MonoBehaviour
         }
         if (m_bPlayed[m_nCurPlayer])
         {
-            CurActivePlayer.ToMyTrun(false);
+            CurActivePlayer.ToMyTurn(false);
         }
         m_bPlayed[m_nCurPlayer] = true;
         m_Buffs = BuffList();
@@ -634,7 +634,7 @@ public class MBGame : MonoBehaviour
             {
                 continue;
             }
-            monster.ToMyTrun(false);
+            monster.ToMyTurn(false);
             monster.GetSkillModule().MonsterFire(CurTime);
             fWait = Mathf.Max(fWait, monster.GetSkillModule().GetMonsterFireTime());
         }

@@ -7,7 +7,7 @@ public class MBStatusModule
     List<MBStatus> m_List = new List<MBStatus>();
 
     //static 函数
-    public static MBStatus AttachStatus(Ballbase ObjRole, int nIDStatus, int nPowner, int nTimes, string strAsset, string strEffectName)
+    public static MBStatus AttachStatus(Ballbase ObjRole, int nIDStatus, int nPower, int nTimes, string strAsset, string strEffectName)
     {
         if (ObjRole == null)
             return null;
@@ -15,7 +15,7 @@ public class MBStatusModule
         if (!ObjRole.GetStatusModule().IsEnableAttachStatus(nIDStatus))
             return null;
 
-        MBStatus ObjStatus = ObjRole.GetStatusModule().AddStatus(nIDStatus, nPowner, nTimes, strAsset, strEffectName);
+        MBStatus ObjStatus = ObjRole.GetStatusModule().AddStatus(nIDStatus, nPower, nTimes, strAsset, strEffectName);
         return ObjStatus;
     }
 
@@ -78,11 +78,11 @@ public class MBStatusModule
         return true;
     }
 
-    public MBStatus AddStatus(int nIDStatus, int nPowner, int nTimes, string strAsset, string strEffectName)
+    public MBStatus AddStatus(int nIDStatus, int nPower, int nTimes, string strAsset, string strEffectName)
     {
         MBStatus ObjStatus = new MBStatus();
         ObjStatus.IDStatus = nIDStatus;
-        ObjStatus.Power = nPowner;
+        ObjStatus.Power = nPower;
         ObjStatus.Round = nTimes;
         ObjStatus.strAsset = strAsset;
         ObjStatus.strEffect = strEffectName;

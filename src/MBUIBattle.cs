@@ -49,7 +49,7 @@ class MBUIBattle : UIBase
 
     public GameObject mObjShapedCharge;
     public GameObject mObjChargeGood;
-    public GameObject mObjChargeFanstnstic;
+    public GameObject mObjChargeFantastic;
     public UILabel mLabelChargeSkill;
 	public UILabel mbossRoundLabel;
 
@@ -91,7 +91,7 @@ class MBUIBattle : UIBase
             mObjShapedCharge = MyGui.GetCtrl("gathering_battle");
             mObjShapedCharge.SetActive(false);
             mObjChargeGood = MyGui.GetCtrl("good_battle");
-            mObjChargeFanstnstic = MyGui.GetCtrl("fantastic_battle");
+            mObjChargeFantastic = MyGui.GetCtrl("fantastic_battle");
             mLabelChargeSkill = MyGui.GetLabel("Label_skillname_battle");
 
 
@@ -168,7 +168,7 @@ class MBUIBattle : UIBase
         Update();
     }
 
-    public void InitMulity()
+    public void InitMulti()
     {
         for (int i = 0; i < NUMBER; ++i)
         {
@@ -238,8 +238,8 @@ class MBUIBattle : UIBase
         // otherwise the good banner shows.
         if (fProgress >= fTriggerValue)
         {
-            mObjChargeFanstnstic.SetActive(true);
-            NGUITools.PlayGroupTween(mObjChargeFanstnstic, (int)MBGame.eBroadCastAnim.SHOW_CHARGE_FANSTNSTIC);
+            mObjChargeFantastic.SetActive(true);
+            NGUITools.PlayGroupTween(mObjChargeFantastic, (int)MBGame.eBroadCastAnim.SHOW_CHARGE_FANSTNSTIC);
             mLabelChargeSkill.text = name;
         }
         else

@@ -54,10 +54,10 @@ public class MonsterBall : Ballbase
     /// The monsters' turn: its skills count down (a due skill makes it Active) and its statuses
     /// tick.
     /// </summary>
-    public override void ToMyTrun(bool bStart)
+    public override void ToMyTurn(bool bStart)
     {
-        base.ToMyTrun(bStart);
-        GetSkillModule().ToMyTrun();
+        base.ToMyTurn(bStart);
+        GetSkillModule().ToMyTurn();
         GetStatusModule().OnMyTurn();
     }
 }

@@ -489,7 +489,7 @@ public class PlayerBall : Ballbase
     /// </summary>
     public void TurnGoStatus()
     {
-        if (mbHasBeenShot || mbSkillLock || !IsOffSkillAvilable() || !IsMine())
+        if (mbHasBeenShot || mbSkillLock || !IsOffSkillAvailable() || !IsMine())
         {
             return;
         }
@@ -680,8 +680,8 @@ public class PlayerBall : Ballbase
         ball.SaveWeakHitInfo(lastNormalVelocity.normalized);
         ++HitNum;
         DoOffensiveSkill(OffExecuteType.HIT_WEEKPOINT);
-        int nWeekDamage = MBDamageFormula.CalcWeakDamage(this, ball);
-        ball.AddDamage(nWeekDamage);
+        int nWeakDamage = MBDamageFormula.CalcWeakDamage(this, ball);
+        ball.AddDamage(nWeakDamage);
         if (IsThroughBall())
         {
             GameObject obj = EffectManager.Instance().AddCellEffectByRecycle("throughhit", hit.transform.position);
@@ -827,10 +827,10 @@ public class PlayerBall : Ballbase
         }
         ++MeetNum;
         DoOffensiveSkill(OffExecuteType.HIT_WEEKPOINT);
-        int nWeekDamage = MBDamageFormula.CalcWeakDamage(this, ball);
+        int nWeakDamage = MBDamageFormula.CalcWeakDamage(this, ball);
         EffectManager.Instance().AddCellEffectByRecycle("foible", hit.point);
-        ball.AddDamage(nWeekDamage);
-        bool bFirstStop = IsFistHitStop();
+        ball.AddDamage(nWeakDamage);
+        bool bFirstStop = IsFirstHitStop();
         if (IsThroughBall() && !bFirstStop)
         {
             GameObject obj = EffectManager.Instance().AddCellEffectByRecycle("throughhit", hit.point);
@@ -922,7 +922,7 @@ public class PlayerBall : Ballbase
         bool bNew = false;
         if (!m_dynamicHud.ContainsKey(hit.collider))
         {
-            m_dynamicHud.Add(hit.collider, SpwanHud());
+            m_dynamicHud.Add(hit.collider, SpawnHud());
             bNew = true;
         }
         MBHud hud = m_dynamicHud[hit.collider];
@@ -1038,18 +1038,18 @@ public class PlayerBall : Ballbase
 
         float fRotWall = Vector2.Angle(hit.normal, Vector2.right);
         fRotWall = hit.normal.y < 0 ? -fRotWall : fRotWall;
-        Vector3 v3Refect = Vector3.Reflect(speed, vNormal);
-        float fRotRefect = Vector2.Angle(v3Refect, Vector2.right);
-        fRotRefect = v3Refect.y < 0 ? -fRotRefect : fRotRefect;
+        Vector3 v3Reflect = Vector3.Reflect(speed, vNormal);
+        float fRotReflect = Vector2.Angle(v3Reflect, Vector2.right);
+        fRotReflect = v3Reflect.y < 0 ? -fRotReflect : fRotReflect;
         //如果重新计算的向量和墙的方向差角度大于90度则用正常法线，否则用重新计算的法线
-        if (fRotRefect > fRotWall - 90 && fRotRefect < fRotWall + 90)
+        if (fRotReflect > fRotWall - 90 && fRotReflect < fRotWall + 90)
         {
             return vNormal;
         }
         return hit.normal;
     }
 
-    bool IsFistHitStop()
+    bool IsFirstHitStop()
     {
         return mGoObj.activeInHierarchy && GetSkillModule().GetOffSkillParam().eOffType == OffExecuteType.FIRSTHIT_MONSTER_STOP;
     }
@@ -1073,7 +1073,7 @@ public class PlayerBall : Ballbase
         fRot = velocity.y < 0 ? -fRot : fRot;
 
         Ballbase ball = hit.transform.GetComponent<Ballbase>();
-        bool bFirstStop = IsFistHitStop();
+        bool bFirstStop = IsFirstHitStop();
         // A through ball whose path crosses the weak point skips body damage here; the weak-point
         // collider hit later in the same list applies the damage.
         if (IsThroughBall() && ball.WillHitWeak(this) && !bFirstStop)
@@ -1229,10 +1229,10 @@ public class PlayerBall : Ballbase
     /// and later turns count it down by one, never below 0. Once it reaches 0 it stays ready and
     /// nothing is replayed; the statuses still take their turn.
     /// </summary>
-    public override void ToMyTrun(bool bStart)
+    public override void ToMyTurn(bool bStart)
     {
-        base.ToMyTrun(bStart);
-        GetSkillModule().ToMyTrun();
+        base.ToMyTurn(bStart);
+        GetSkillModule().ToMyTurn();
         BeActive = false;
         MeetNum = 0;
         bFriendSkillEmit = false;
@@ -1350,7 +1350,7 @@ public class PlayerBall : Ballbase
     }
 
     //获取离开某区域触发物体
-    public Collider2D[] GetLeaveTrriger()
+    public Collider2D[] GetLeaveTrigger()
     {
         float a = GetWillDistance();
         Vector3 pos = CellPos;
@@ -1402,7 +1402,7 @@ public class PlayerBall : Ballbase
     /// or null when the cast finds nothing. The list is the shared static s_result, so a caller
     /// must use it before the next call on any PlayerBall.
     /// </summary>
-    public List<MyRaycastHit2D> GetEnterTrriger()
+    public List<MyRaycastHit2D> GetEnterTrigger()
     {
         //清除重复物体
         float distance = GetWillDistance();
@@ -1559,7 +1559,7 @@ public class PlayerBall : Ballbase
         CellPos += lastVelocity.normalized * distance;
     }
 
-    public bool IsOffSkillAvilable()
+    public bool IsOffSkillAvailable()
     {
         return m_NextTurn == 0;
     }
@@ -1646,7 +1646,7 @@ public class PlayerBall : Ballbase
         // OnThroughEnd and CalcEndThroughPos all compare against or cast along this pre-collision
         // direction.
         lastNormalVelocity = velocity.normalized;
-        List<MyRaycastHit2D> hits = GetEnterTrriger();
+        List<MyRaycastHit2D> hits = GetEnterTrigger();
         SimulateMove();
         if (hits != null && hits.Count != 0)
         {

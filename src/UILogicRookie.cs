@@ -55,7 +55,7 @@ public class UILogicRookie : UIBase {
         Transform parentTrans;
         if(mCurNode.isGrid)
         {
-            parentTrans = MyGui.GetGrid(mCurNode.ctrl).GetItem(mCurNode.girdIndex);
+            parentTrans = MyGui.GetGrid(mCurNode.ctrl).GetItem(mCurNode.gridIndex);
         }
         else
         {

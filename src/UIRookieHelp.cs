@@ -5,7 +5,7 @@ using UnityEngine;
 public class UIRookieHelp : MonoBehaviour {
     Transform mTrans;
     GameObject mWnd;
-    UITexture mTexGuilder;
+    UITexture mTexGuider;
     UITexture mTexTalkLeft;
     UITexture mTexTalkRight;
     UILabel mLabelDesc;
@@ -25,7 +25,7 @@ public class UIRookieHelp : MonoBehaviour {
         Instance = this;
         mWnd = this.gameObject;
         mLabelDesc = MyGui.GetLabel("Label_desc_gr");
-        mTexGuilder = MyGui.GetTexture("bg1_gr");
+        mTexGuider = MyGui.GetTexture("bg1_gr");
         mTexTalkLeft = MyGui.GetTexture("bg2_gr");
         mTexTalkRight = MyGui.GetTexture("bg3_gr");
     }
@@ -38,7 +38,7 @@ public class UIRookieHelp : MonoBehaviour {
         // flags are set, in whichever order they finish.
         WWWLoader.Instance().LoadResAsync<Texture>("texture", "guiderole1", (UnityEngine.Object obj) => {
             m_bTex1 = true;
-            mTexGuilder.mainTexture = obj as Texture;
+            mTexGuider.mainTexture = obj as Texture;
             RealOpen();
         });
 
@@ -78,11 +78,11 @@ public class UIRookieHelp : MonoBehaviour {
         int len = 0;
 
         yield return null;
-        float starTime = RealTime.time;
+        float startTime = RealTime.time;
         // The break on reaching full length ends the loop; an empty hint shows nothing and stops
         // at once.
         while (len <= mCurNode.helpdesc.Length) {
-            int passLen =  Mathf.FloorToInt((RealTime.time - starTime) * 30.0f);
+            int passLen =  Mathf.FloorToInt((RealTime.time - startTime) * 30.0f);
             len = passLen > mCurNode.helpdesc.Length ? mCurNode.helpdesc.Length : passLen;
             mLabelDesc.text = mCurNode.helpdesc.Substring(0, len);
             if (len == mCurNode.helpdesc.Length)

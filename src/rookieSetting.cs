@@ -61,7 +61,7 @@ public class Rookie : Singleton<Rookie>
 				return false;
 			break;
 		case RookieType.OFFSKILL:
-			if(!MBGame.Instance().CurActivePlayer.IsOffSkillAvilable())
+			if(!MBGame.Instance().CurActivePlayer.IsOffSkillAvailable())
 				return false;
 			break;
 		default:
@@ -141,7 +141,7 @@ public class Rookie : Singleton<Rookie>
     /// <summary>
     /// Saves the current step, then opens the next sub id; if it has no nodes the UI closes.
     /// </summary>
-    void ToNextTrun()
+    void ToNextTurn()
     {
         OnLogicRookieOK();
 
@@ -159,7 +159,7 @@ public class Rookie : Singleton<Rookie>
             {
                 UILogicRookie.Instance.OnClose();
             }
-			ToNextTrun();
+			ToNextTurn();
 			return;
 		}
 

@@ -130,7 +130,7 @@ namespace MB
     /// <summary>
     /// A node of the step-by-step guide (logicrookie table). A node with pic is a picture step, else
     /// one with helpdesc is typed help (type 1: a click goes on to the next node), else a pointer on
-    /// the control ctrl (under parent, or item girdIndex of the grid ctrl when isGrid) whose click
+    /// the control ctrl (under parent, or item gridIndex of the grid ctrl when isGrid) whose click
     /// runs lua (or the control's own Lua); bAutoClick goes on to the next node after the click.
     /// </summary>
     public class LogicRookieNode
@@ -145,7 +145,7 @@ namespace MB
         public string parent;
         public string lua;
         public bool isGrid;
-        public int girdIndex;
+        public int gridIndex;
         public bool bAutoClick;
     }
 
@@ -347,7 +347,7 @@ namespace MB
                 node.parent = Str("logicrookie", row, "parent");
                 node.lua = Str("logicrookie", row, "lua");
                 node.isGrid = Int("logicrookie", row, "isgrid") != 0;
-                node.girdIndex = Int("logicrookie", row, "gridindex");
+                node.gridIndex = Int("logicrookie", row, "gridindex");
                 node.bAutoClick = Int("logicrookie", row, "autoclick") != 0;
                 nodes.Add(node);
             }

@@ -96,7 +96,7 @@ namespace MB
             return true;
         }
 
-        public void ToMyTrun()
+        public void ToMyTurn()
         {
             // A stunned (MAKE_FAINT) monster skips the whole turn tick, so its countdowns stay frozen and its
             // off skill does not advance.

@@ -145,7 +145,7 @@ public class BuffStatusTests
         // IGNORE_ALL counts down on the ball's own turn, also once its skill is ready.
         ((PlayerBall)ball).SetNextTurn(0);
         MBStatusModule.AttachStatus(ball, STATUS_TYPE.IGNORE_ALL, 0, 1, null, null);
-        ball.ToMyTrun(false);
+        ball.ToMyTurn(false);
         Assert.False(ball.GetStatusModule().HasStatus(STATUS_TYPE.IGNORE_ALL));
     }
 
