@@ -10,7 +10,7 @@ public class MBBuffGuild_Normal : MBBuff
     }
 
     /// <summary>
-    /// Upgrades every third turn up to type 10.
+    /// Upgrades every third turn up to GUILD_BIG.
     /// </summary>
     public override void OnNewTurn(int SubRound)
     {
@@ -18,7 +18,7 @@ public class MBBuffGuild_Normal : MBBuff
         if (round >= LEVELUP_ROUND)
         {
             round = 0;
-            if (meType < 10)
+            if (meType < (int)BUFF_TYPE.GUILD_BIG)
             {
                 Vector3 pos = this.CellPos;
                 int eType = meType + 1;

@@ -78,7 +78,7 @@ public class MBBuffMgr : Singleton<MBBuffMgr>
     public void ResetSyncFlag()
     {
         // Single player needs no sync, so the flag is already true there.
-        syncFlag = MBGame.Instance().IsMultiPlayer() ? false : true;
+        syncFlag = !MBGame.Instance().IsMultiPlayer();
     }
 
     public void PreBornBuf()

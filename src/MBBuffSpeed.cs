@@ -11,7 +11,7 @@ public class MBBuffSpeed_Normal : MBBuff
 
     /// <summary>
     /// Every third turn this buff replaces itself with the next type at the same cell, until the
-    /// type reaches 6.
+    /// type reaches SPEED_BIG.
     /// </summary>
     public override void OnNewTurn(int SubRound)
     {
@@ -19,7 +19,7 @@ public class MBBuffSpeed_Normal : MBBuff
         if (round >= LEVELUP_ROUND)
         {
             round = 0;
-            if (meType < 6)
+            if (meType < (int)BUFF_TYPE.SPEED_BIG)
             {
                 Vector3 pos = this.CellPos;
                 int eType = meType + 1;

@@ -10,7 +10,7 @@ public class MBBuffTime_Normal : MBBuff
     }
 
     /// <summary>
-    /// Upgrades every third turn up to type 8, in the same way as the speed buff.
+    /// Upgrades every third turn up to TIME_BIG, in the same way as the speed buff.
     /// </summary>
     public override void OnNewTurn(int SubRound)
     {
@@ -18,7 +18,7 @@ public class MBBuffTime_Normal : MBBuff
         if (round >= LEVELUP_ROUND)
         {
             round = 0;
-            if (meType < 8)
+            if (meType < (int)BUFF_TYPE.TIME_BIG)
             {
                 Vector3 pos = this.CellPos;
                 int eType = meType + 1;

@@ -15,8 +15,7 @@ public class MBStatusModule
         if (!ObjRole.GetStatusModule().IsEnableAttachStatus(nIDStatus))
             return null;
 
-        MBStatus ObjStatus = ObjRole.GetStatusModule().AddStatus(nIDStatus, nPower, nTimes, strAsset, strEffectName);
-        return ObjStatus;
+        return ObjRole.GetStatusModule().AddStatus(nIDStatus, nPower, nTimes, strAsset, strEffectName);
     }
 
     /// <summary>
@@ -122,8 +121,7 @@ public class MBStatusModule
 
     public bool TestStatus(int nStatus)
     {
-        MBStatus ObjStatus = GetStatus(nStatus);
-        return ObjStatus != null;
+        return GetStatus(nStatus) != null;
     }
 
     public bool HasStatus(int nStatus)

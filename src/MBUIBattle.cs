@@ -287,8 +287,7 @@ class MBUIBattle : UIBase
         // to the exact end so frame overshoot is removed.
         while (mMapBg.transform.localPosition.y > yOld - m_fPerMapHeight)
         {
-            float curTime = Time.time;
-            mMapBg.transform.localPosition = new Vector3(oldPos.x, yOld - (curTime - startTime) * 150, oldPos.z);
+            mMapBg.transform.localPosition = new Vector3(oldPos.x, yOld - (Time.time - startTime) * 150, oldPos.z);
             yield return null;
         }
         mMapBg.transform.localPosition = new Vector3(oldPos.x, yOld - m_fPerMapHeight, oldPos.z);

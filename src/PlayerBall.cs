@@ -685,7 +685,7 @@ public class PlayerBall : Ballbase
         if (IsThroughBall())
         {
             GameObject obj = EffectManager.Instance().AddCellEffectByRecycle("throughhit", hit.transform.position);
-            float fRot = Vector2.Angle(new Vector2(1.0f, 0.0f), lastNormalVelocity);
+            float fRot = Vector2.Angle(Vector2.right, lastNormalVelocity);
             fRot = lastNormalVelocity.y < 0 ? -fRot : fRot;
             obj.transform.localRotation = Quaternion.Euler(0.0f, 0.0f, fRot);
             GameProcedure.PlaySound(ball.IsDead() ? "battle_cut2" : "battle_cut1");
@@ -834,7 +834,7 @@ public class PlayerBall : Ballbase
         if (IsThroughBall() && !bFirstStop)
         {
             GameObject obj = EffectManager.Instance().AddCellEffectByRecycle("throughhit", hit.point);
-            float fRot = Vector2.Angle(new Vector2(1.0f, 0.0f), velocity);
+            float fRot = Vector2.Angle(Vector2.right, velocity);
             fRot = velocity.y < 0 ? -fRot : fRot;
             obj.transform.localRotation = Quaternion.Euler(0.0f, 0.0f, fRot);
             // Passing through costs ThroughMinus of the speed, and DisableBallInMove queues a

@@ -1,11 +1,11 @@
 using UnityEngine;
 
 //每一步骤信息
+/// <summary>
+/// Step window: shows one tutorial step's title, description and picture, and reports back to
+/// Rookie when confirmed.
+/// </summary>
 class UIImgRookie : UIBase {
-    /// <summary>
-    /// Step window: shows one tutorial step's title, description and picture, and reports back to
-    /// Rookie when confirmed.
-    /// </summary>
     Transform mTrans;
     UILabel mTitle;
     UILabel mDesc;

@@ -31,7 +31,7 @@ public class UIRookieHelp : MonoBehaviour {
     }
 
     public bool Open(MB.LogicRookieNode info) {
-        mCurNode = info; ;
+        mCurNode = info;
         m_bTex1 = false;
         m_bTex2 = false;
         // Both textures load independently; RealOpen runs after each and proceeds only once both

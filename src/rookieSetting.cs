@@ -95,8 +95,8 @@ public class Rookie : Singleton<Rookie>
 	}
 	public void OnRookieOK()
 	{
-		// Types 100 and higher belong to the step-by-step flow and move to the next node.
-		if((int)m_eType>=100)
+		// Types from LOGIC_BEGIN on belong to the step-by-step flow and move to the next node.
+		if(m_eType>=RookieType.LOGIC_BEGIN)
 		{
 			Click();
 		}
@@ -169,7 +169,7 @@ public class Rookie : Singleton<Rookie>
 			attr.desc = mNodes[mIndex].desc;
 			attr.pic = mNodes[mIndex].pic;
 			attr.title = mNodes[mIndex].title;
-			attr.type = 100;
+			attr.type = (int)RookieType.LOGIC_BEGIN;
 			UIImgRookie.Instance.OnOpen(attr);
             if (UIRookieHelp.Instance != null) UIRookieHelp.Instance.Close();
             if (UILogicRookie.Instance != null)

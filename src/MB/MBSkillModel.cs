@@ -105,7 +105,7 @@ namespace MB
                 MBStatus status = GetOwner().GetStatusModule().GetStatus(STATUS_TYPE.MAKE_FAINT);
                 if(status != null && status.IsValid())
                 {
-                    return;;
+                    return;
                 }
 
             }

@@ -21,7 +21,7 @@ namespace MB
         {
             // Only players use the skill's withdir flag here; other owners always use the fixed
             // angle.
-            Execute(strAsset, strPrefab, prefab, nTimes, GetOwner().IsPlayer() ? m_skillParam.withdir : false);
+            Execute(strAsset, strPrefab, prefab, nTimes, GetOwner().IsPlayer() && m_skillParam.withdir);
         }
         void Execute(string strAsset, string strPrefab, GameObject prefab, int nTimes, bool bWithDir)
         {
@@ -50,15 +50,14 @@ namespace MB
                 {
                    
                     Vector3 normalDir = GetOwner().lastNormalVelocity;
-                    float angle = Vector2.Angle(new Vector2(1, 0), normalDir);
+                    float angle = Vector2.Angle(Vector2.right, normalDir);
                     // This replaces both the random and the aimed angle with the owner's last move
                     // direction. For a direction of (0, -1) the angle is -90.
                     baseAngle = (normalDir.y < 0 ? -angle : angle);
                 }
                 // With a base of 30 and an interval of 15, three beams point at 30, 45 and 60
                 // degrees.
-                Quaternion rotat = Quaternion.Euler(0, 0, baseAngle + i * data.fRotateInterval);
-                copy.transform.localRotation = rotat;
+                copy.transform.localRotation = Quaternion.Euler(0, 0, baseAngle + i * data.fRotateInterval);
 				
                 MBBulletRay b = copy.AddMissingComponent<MBBulletRay>();
                 b.Init(m_Owner, this,Vector3.zero, Vector3.zero, CellPosEmit);
