@@ -1774,8 +1774,8 @@ public class PlayerBall : Ballbase
         mbBeginFight = true;
         MyRaycastHit2D hit = GetRayHit(pos0, ref dir, myTrans);
         Vector2 pos1 = GetPosByHit(hit.point, hit.normal);
-        MonsterBall mst = hit.transform.GetComponent<MonsterBall>();
-        dir = Vector3.Reflect(dir, mst == null ? hit.normal : GetRefNormalByMonster(mst, hit, dir)).normalized;
+        MonsterBall monster = hit.transform.GetComponent<MonsterBall>();
+        dir = Vector3.Reflect(dir, monster == null ? hit.normal : GetRefNormalByMonster(monster, hit, dir)).normalized;
 
 
         hit = GetRayHit(pos1, ref dir, myTrans);

@@ -12,12 +12,12 @@ namespace MB
         {
             // The summon effect plays even when no monster can be revived.
             EffectManager.Instance().AddCellEffectByRecycle("summon", GetOwner().CellPos);
-            ArrayList cans = MBGame.Instance().GetAllCanBeReviveMonsters();
-            if (cans.Count <= 0)
+            ArrayList revivable = MBGame.Instance().GetAllCanBeReviveMonsters();
+            if (revivable.Count <= 0)
                 return;
-            for (int i = 0; i < cans.Count; ++i)
+            for (int i = 0; i < revivable.Count; ++i)
             {
-                Ballbase monster = (Ballbase)cans[i];
+                Ballbase monster = (Ballbase)revivable[i];
                 EffectManager.Instance().AddCellEffectByRecycle("appear", monster.CellPos);
                 monster.Revive();
             }
